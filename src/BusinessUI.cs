@@ -438,7 +438,7 @@ public class BusinessUI : MonoBehaviour
         while (true)
         {
             yield return null;
-            if (GameUI.instance.CurrentState == GameUI.UIState.Showing) continue;
+            if (GameUI.instance.CurrentState == GameUI.State.Showing) continue;
             yield return new WaitForSeconds(0.5f);
             GameUI.instance.OpenRateGame();
             break;

@@ -137,7 +137,7 @@ public class Cargo : MonoBehaviour
 
     /// <summary>
     /// Raises the level by the selected step and moves the bonus index past every BonusGiverCargo
-    /// threshold the new level now exceeds. Then it adds the precomputed stat deltas.
+    /// threshold the new level now reaches. Then it adds the precomputed stat deltas.
     /// </summary>
     public void UpgradeCargo()
     {
@@ -145,13 +145,12 @@ public class Cargo : MonoBehaviour
         if (GameHandler.instance.GameDataInHandler.CargoLevel >= GameHandler.instance.GameDataInHandler.BonusGiverCargo[GameHandler.instance.GameDataInHandler.BonusGivingLevelIndexCargo])
         {
             int tempIncrement = 0;
-            // Counts thresholds from the current index that the new level is strictly above.
-            // Example: thresholds [10, 25, 50] at index 0 with a new level of 27 count 2, so the
-            // index moves to 2. A level exactly equal to a threshold counts 0, which the next
-            // check raises to 1.
+            // Counts thresholds from the current index that the new level has reached.
+            // Example: thresholds [10, 25, 50] at index 0 with a new level of 25 count 2, so the
+            // index moves to 2.
             for (int i = GameHandler.instance.GameDataInHandler.BonusGivingLevelIndexCargo; i < GameHandler.instance.GameDataInHandler.BonusGiverCargo.Length; i++)
             {
-                if (GameHandler.instance.GameDataInHandler.CargoLevel > GameHandler.instance.GameDataInHandler.BonusGiverCargo[i])
+                if (GameHandler.instance.GameDataInHandler.CargoLevel >= GameHandler.instance.GameDataInHandler.BonusGiverCargo[i])
                 {
                     tempIncrement++;
                 }
@@ -397,7 +396,7 @@ public class Cargo : MonoBehaviour
         }
        
         // If the step reaches at least one threshold, each threshold reached doubles capacity and
-        // load speed. Unlike UpgradeCargo, a level equal to a threshold counts here.
+        // load speed. A level equal to a threshold counts, as in UpgradeCargo.
         if (GameHandler.instance.GameDataInHandler.CargoLevel + GameHandler.instance.cargoShipLevelIncrement >= GameHandler.instance.GameDataInHandler.BonusGiverCargo[GameHandler.instance.GameDataInHandler.BonusGivingLevelIndexCargo])
         {
             int tempIncrement = 0;

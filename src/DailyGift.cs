@@ -39,7 +39,7 @@ public class DailyGift : MonoBehaviour {
         while (true) {
             yield return null;
             Debug.Log("CURR STATE : " + GameUI.instance.CurrentState);
-            if (GameUI.instance.CurrentState == GameUI.CurrentUIstate.InMain) {
+            if (GameUI.instance.CurrentState == GameUI.State.InMain) {
                 yield return new WaitForSeconds(.25f);
                 // Greys past slots first, then marks slot RewardNr as today's gift.
                 UpdateRewardPanel();

@@ -52,7 +52,7 @@ public class FacebookManager : MonoBehaviour {
     }
 
     public void LogUnlockFabric_4Event() {
-        FB.LogAppEvent("UnlockFabric4", 1f, null);
+        FB.LogAppEvent("UnlockFabric_4", 1f, null);
     }
 
     public void LogUnlockFabric_5Event() {

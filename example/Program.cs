@@ -1,0 +1,23 @@
+using System;
+using System.IO;
+
+/// <summary>
+/// Starts the game as Unity would, with the data folder given (or one in the user's home), and
+/// plays the commands read from standard input until it ends.
+/// </summary>
+public static class Program
+{
+    public static int Main(string[] args)
+    {
+        string dataFolder = args.Length > 0 ? args[0] : Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".bots-idle-game");
+        var host = new Host(dataFolder);
+        host.Start();
+        string line;
+        while ((line = Console.In.ReadLine()) != null)
+        {
+            host.Execute(line);
+        }
+        host.Close();
+        return 0;
+    }
+}
