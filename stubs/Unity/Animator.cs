@@ -35,8 +35,8 @@ namespace UnityEngine
     /// <summary>
     /// A clip whose bool is set loops; when the bool is cleared it plays to the end of the loop it
     /// is in, then stops. A trigger's clip plays once (a trigger set while it plays waits for its
-    /// end). Clips run side by side, each on its own clock of speed × 0.02 s a frame, and only
-    /// while the Animator is enabled and its object active.
+    /// end). Clips run side by side, each on its own clock of speed × 0.02 s a frame from the frame
+    /// after the one that started them, and only while the Animator is enabled and its object active.
     /// </summary>
     public class Animator : Behaviour
     {
@@ -47,6 +47,7 @@ namespace UnityEngine
             public double clock;
             public AnimationEvent[] events;
             public bool playing, fresh;
+            public int startFrame;
         }
 
         const double Slack = 1e-6; // so that rounding in the clock never costs a frame
@@ -89,6 +90,7 @@ namespace UnityEngine
         void Play(Clip clip, float at)
         {
             clip.playing = true;
+            clip.startFrame = Engine.CurrentFrame;
             clip.fresh = at <= 0;
             clip.clock = clip.length <= 0 ? 0 : GetBool(clip.parameter) ? Math.Max(at, 0) % clip.length : Math.Min(Math.Max(at, 0), clip.length);
         }
@@ -109,7 +111,7 @@ namespace UnityEngine
             if (dt <= 0) return;
             foreach (Clip clip in clips.ToArray())
             {
-                double left = dt;
+                double left = clip.startFrame == Engine.CurrentFrame ? 0 : dt;
                 while (clip.playing && left > 0)
                 {
                     double from = clip.clock;

@@ -52,6 +52,8 @@ namespace UnityEngine
         }
 
         internal static double Now => completedFrames * (double)FrameTime;
+        /// <summary>The frame running now, or the next one between frames.</summary>
+        internal static int CurrentFrame => IsInFrame ? frame : frame + 1;
 
         // ---- Host API ----
 
