@@ -26,7 +26,7 @@ public class LocalizationManager : MonoBehaviour
 
     void Start()
     {
-        foreach (LocalizeText label in FindObjectsOfType<LocalizeText>())
+        foreach (LocalizeText label in FindObjectsOfType<LocalizeText>(true))
         {
             Text target = label.text != null ? label.text : label.GetComponent<Text>();
             if (target != null)

@@ -10,7 +10,8 @@ public class Tutorial : MonoBehaviour
     public bool clicked;
     public bool cargoClicked;
 
-    private int shownStep = -1;
+    // No hand set yet: the first ShowHand sets them all.
+    private int shownStep = -2;
 
     void Start()
     {

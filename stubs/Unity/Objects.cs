@@ -32,8 +32,10 @@ namespace UnityEngine
         }
 
         /// <summary>The components of type T on active objects of the scene.</summary>
-        public static T[] FindObjectsOfType<T>() where T : Object =>
-            Engine.components.Where(c => !c.destroyed && c.go.activeInHierarchy).OfType<T>().ToArray();
+        public static T[] FindObjectsOfType<T>() where T : Object => FindObjectsOfType<T>(false);
+
+        public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object =>
+            Engine.components.Where(c => !c.destroyed && (includeInactive ? !c.go.InPrefab : c.go.activeInHierarchy)).OfType<T>().ToArray();
     }
 
     public sealed class GameObject : Object
@@ -59,6 +61,8 @@ namespace UnityEngine
         /// <summary>False for a prefab (it belongs to no scene) and under an inactive parent.</summary>
         public bool activeInHierarchy =>
             active && !destroyed && (transform.parentT != null ? transform.parentT.go.activeInHierarchy : !prefab);
+
+        internal bool InPrefab => transform.parentT != null ? transform.parentT.go.InPrefab : prefab;
 
         public void SetActive(bool value)
         {
