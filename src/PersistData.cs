@@ -732,7 +732,14 @@ public class PersistData : MonoBehaviour
 
         bool firstStoreLock = false;
 
-        if (GameObject.FindGameObjectWithTag("ListPanel").GetComponentsInChildren<BusinessHandler>().Length != 0) return;
+        var rows = GameObject.FindGameObjectWithTag("ListPanel").GetComponentsInChildren<BusinessHandler>();
+        if (rows.Length != 0)
+        {
+            // The rows built before a resume take the data just loaded, which is what is saved.
+            for (var i = 0; i < rows.Length; i++)
+                rows[i].BusinessInfo = GameData.Businesses[i];
+            return;
+        }
 
         foreach (var data in GameData.Businesses)
         {
