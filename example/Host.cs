@@ -17,6 +17,10 @@ public class Host
 {
     readonly string dataFolder;
 
+    /// <summary>Where every web request goes: a closed port on this machine (the device is
+    /// offline), or a server on this machine that a test runs.</summary>
+    public string Network { get; set; } = "http://127.0.0.1:9";
+
     public Host(string dataFolder)
     {
         this.dataFolder = dataFolder;
@@ -33,8 +37,8 @@ public class Host
         Application.persistentDataPath = dataFolder;
         Screen.dpi = 480;
         Screen.height = 1920;
-        // The device is offline here: every request goes to a closed port on this machine.
-        UnityWebRequest.RedirectTo = "http://127.0.0.1:9";
+        // Every request goes to this machine: a closed port unless a test set Network.
+        UnityWebRequest.RedirectTo = Network;
         Scenes.Register();
         Engine.LoadScene(0);
         for (int i = 0; i < 500 && Engine.ActiveSceneName != "Game"; i++)
@@ -92,8 +96,8 @@ public class Host
 
     /// <summary>
     /// A tap on the object at path: the method that the scene wires to it runs on the nearest
-    /// component that has it, then the Button's own listeners; the object is selected and the
-    /// mouse button is down for the frame that follows.
+    /// component that has it, then the Button's own listeners, unless the Button is not
+    /// interactable; the object is selected and the mouse button is down for the frame that follows.
     /// </summary>
     public void Tap(string path, string method = null, string arg = null)
     {
@@ -105,14 +109,21 @@ public class Host
         }
         EventSystem.current.SetSelectedGameObject(target);
         Input.PressMouse();
-        if (method != null && !CallMethod(target, method, arg))
-        {
-            Engine.Output("no method " + method + " at " + path);
-        }
         Button button = target.GetComponent<Button>();
-        if (button != null && button.interactable)
+        if (button != null && !button.interactable)
         {
-            Engine.Invoke(button.onClick.Invoke);
+            Engine.Output(path + " is not interactable");
+        }
+        else
+        {
+            if (method != null && !CallMethod(target, method, arg))
+            {
+                Engine.Output("no method " + method + " at " + path);
+            }
+            if (button != null)
+            {
+                Engine.Invoke(button.onClick.Invoke);
+            }
         }
         Engine.Frame();
     }

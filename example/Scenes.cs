@@ -35,7 +35,7 @@ public static class Scenes
         handler.rewardedVersion = true;
         handler.interstitialVersion = true;
 
-        BuildGameUI();
+        GameUI ui = BuildGameUI();
 
         new GameObject("LocalizationManager").AddComponent<LocalizationManager>();
         new GameObject("FacebookManager").AddComponent<FacebookManager>();
@@ -62,6 +62,7 @@ public static class Scenes
 
         Boosters boosters = new GameObject("Boosters").AddComponent<Boosters>();
         Fill(boosters);
+        ui.getPrestigeBtn.GetComponent<Button>().onClick.AddListener(boosters.GetPrestigeClick);
         foreach (Button button in new[] { boosters.doubleMineralsBtn, boosters.doubleFabricsBotsBtn, boosters.doubleCargoSpeedBtn })
         {
             button.gameObject.AddComponent<AddFunctionToButton>();
@@ -94,7 +95,7 @@ public static class Scenes
     /// The main screen and its dialogs. Each panel's own texts and buttons are its children, so a
     /// closed panel hides them; the dialogs and notices start closed.
     /// </summary>
-    static void BuildGameUI()
+    static GameUI BuildGameUI()
     {
         GameUI ui = new GameObject("GameUI").AddComponent<GameUI>();
         ui.textsOfTimes = Children<Text>(Panel(ui, "boostersPanel"), "timeText", 5);
@@ -130,6 +131,7 @@ public static class Scenes
         {
             ((GameObject)typeof(GameUI).GetField(closed).GetValue(ui)).SetActive(false);
         }
+        return ui;
     }
 
     /// <summary>
