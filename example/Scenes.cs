@@ -63,6 +63,7 @@ public static class Scenes
         Boosters boosters = new GameObject("Boosters").AddComponent<Boosters>();
         Fill(boosters);
         ui.getPrestigeBtn.GetComponent<Button>().onClick.AddListener(boosters.GetPrestigeClick);
+        ui.skipOnePlanetBtn.onClick.AddListener(boosters.AutoSkipOnePlanet);
         foreach (Button button in new[] { boosters.doubleMineralsBtn, boosters.doubleFabricsBotsBtn, boosters.doubleCargoSpeedBtn })
         {
             button.gameObject.AddComponent<AddFunctionToButton>();

@@ -320,7 +320,7 @@ public class GameUI : MonoBehaviour
 
     /// <summary>
     /// Times left of the x2, x4, x10 and x50 chips in textsOfTimes[0] to [3] and of double minerals
-    /// in [4]; a boost that is not running shows nothing.
+    /// in [4]; a boost that is not running shows nothing. Then the planet skips taken.
     /// </summary>
     public void UpdateBoosterOverviewUI()
     {
@@ -333,6 +333,9 @@ public class GameUI : MonoBehaviour
         }
         bool doubleMinerals = data.DoubleMineralsPrice == 2 && data.DoubleMineralsPriceTimer > 0;
         textsOfTimes[4].text = doubleMinerals ? TimeText(data.DoubleMineralsPriceTimer) : string.Empty;
+        // The skip count as AdManager writes it when a skip is added; five is the most.
+        howMuchTakenSkipPlanetTxt.text = data.SkipPlanets < 5 ? data.SkipPlanets + "/5" : "<color=#00FB41FF>" + data.SkipPlanets + "/5</color>";
+        skipOnePlanetBtn.interactable = data.SkipPlanets < 5;
     }
 
     static string TimeText(double seconds)

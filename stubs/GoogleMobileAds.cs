@@ -44,10 +44,15 @@ namespace GoogleMobileAds.Api
         public event EventHandler<EventArgs> OnAdLoaded, OnAdOpening, OnAdClosed;
         public event EventHandler<Reward> OnUserEarnedReward;
 
+        /// <summary>TEST-ONLY: while set, a load finds no ad (no fill), so none is ready. The game
+        /// never sets it.</summary>
+        public static bool NoFill;
+
         public RewardedAd(string adUnitId) { this.adUnitId = adUnitId; }
 
         public void LoadAd(AdRequest request)
         {
+            if (NoFill) return;
             loaded = true;
             OnAdLoaded?.Invoke(this, EventArgs.Empty);
         }
