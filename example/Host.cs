@@ -96,8 +96,8 @@ public class Host
 
     /// <summary>
     /// A tap on the object at path: the method that the scene wires to it runs on the nearest
-    /// component that has it, then the Button's own listeners, unless the Button is not
-    /// interactable; the object is selected and the mouse button is down for the frame that follows.
+    /// component that has it, then the Button's own listeners, unless the object is hidden or its
+    /// Button is not interactable; the object is selected and the mouse button is down for the frame that follows.
     /// </summary>
     public void Tap(string path, string method = null, string arg = null)
     {
@@ -110,7 +110,11 @@ public class Host
         EventSystem.current.SetSelectedGameObject(target);
         Input.PressMouse();
         Button button = target.GetComponent<Button>();
-        if (button != null && !button.interactable)
+        if (!target.activeInHierarchy)
+        {
+            Engine.Output(path + " is not shown");
+        }
+        else if (button != null && !button.interactable)
         {
             Engine.Output(path + " is not interactable");
         }

@@ -58,7 +58,12 @@ public static class Scenes
         Fill(persist);
         persist.ManagerPrefab.SetActive(false);
 
-        BuildPlanets(BuildCargo());
+        Cargo cargo = BuildCargo();
+        Planets planets = BuildPlanets(cargo);
+        ui.collectMineralsBtn.onClick.AddListener(planets.CollectMinerals);
+        ui.planetManagerBtn.onClick.AddListener(planets.UnlockManager);
+        ui.cargoRallyBtn.onClick.AddListener(cargo.CargoCollectBots);
+        ui.unlockCargoManager.onClick.AddListener(cargo.UnlockCargoManager);
 
         Boosters boosters = new GameObject("Boosters").AddComponent<Boosters>();
         Fill(boosters);
@@ -182,7 +187,7 @@ public static class Scenes
         return cargo;
     }
 
-    static void BuildPlanets(Cargo cargo)
+    static Planets BuildPlanets(Cargo cargo)
     {
         Planets planets = new GameObject("Planets").AddComponent<Planets>();
         planets.cargoObj = cargo;
@@ -209,6 +214,7 @@ public static class Scenes
         }
         planets.minerals = Children<Image>(planet, "mineral", 4);
         Fill(planets);
+        return planets;
     }
 
     /// <summary>
