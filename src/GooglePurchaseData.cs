@@ -8,20 +8,11 @@ using Newtonsoft.Json.Linq;
 /// </summary>
 public class GooglePurchaseData
 {
-    public string inAppPurchaseData;
-    public string inAppDataSignature;
     public GooglePurchaseJson json = new GooglePurchaseJson();
 
     public class GooglePurchaseJson
     {
-        public string autoRenewing;
-        public string orderId;
-        public string packageName;
         public string productId;
-        public string purchaseTime;
-        public string purchaseState;
-        public string developerPayload;
-        public string purchaseToken;
     }
 
     public GooglePurchaseData(string receipt)
@@ -33,16 +24,10 @@ public class GooglePurchaseData
         try
         {
             string payload = (string)JObject.Parse(receipt)["Payload"];
-            if (string.IsNullOrEmpty(payload))
+            string purchase = string.IsNullOrEmpty(payload) ? null : (string)JObject.Parse(payload)["json"];
+            if (!string.IsNullOrEmpty(purchase))
             {
-                return;
-            }
-            JObject payloadObject = JObject.Parse(payload);
-            inAppPurchaseData = (string)payloadObject["json"];
-            inAppDataSignature = (string)payloadObject["signature"];
-            if (!string.IsNullOrEmpty(inAppPurchaseData))
-            {
-                json = JsonConvert.DeserializeObject<GooglePurchaseJson>(inAppPurchaseData) ?? new GooglePurchaseJson();
+                json = JsonConvert.DeserializeObject<GooglePurchaseJson>(purchase) ?? new GooglePurchaseJson();
             }
         }
         catch (JsonException)
