@@ -83,6 +83,12 @@ public class StartTests : GameTest
         Assert.Equal(9996, Data.CurrentBalanceOfMoney);
         Assert.Equal("Lvl: 1", Text(FactoryTests.Row(1) + "/PurchasedPanel/StoreCountText"));
 
+        // Loaded again on resume: what is bought afterwards is saved too.
+        Run("pause", "resume", FactoryTests.Buy(2));
+        Close();
+        Start();
+        Assert.Equal(1, Data.Businesses[1].BusinessCount);
+
         // An older version kept the game in a binary file and nothing in PlayerPrefs.
         Close();
         GameDataModel old = JsonConvert.DeserializeObject<GameDataModel>(PlayerPrefs.GetString("GameData"));
