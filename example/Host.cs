@@ -72,8 +72,15 @@ public class Host
                 Tap(words[1], words.Length > 2 ? words[2] : null, words.Length > 3 ? string.Join(" ", words.Skip(3)) : null);
                 break;
             case "key":
-                Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true));
-                Engine.Frame();
+                if (words.Length > 1 && Enum.TryParse(words[1], true, out KeyCode key) && key != KeyCode.None && Enum.IsDefined(typeof(KeyCode), key))
+                {
+                    Input.PressKey(key);
+                    Engine.Frame();
+                }
+                else
+                {
+                    Engine.Output("unknown key: " + (words.Length > 1 ? words[1] : "") + " (the game reads " + string.Join(", ", Enum.GetNames(typeof(KeyCode)).Skip(1)) + ")");
+                }
                 break;
             case "pause":
                 Engine.Pause();
@@ -95,9 +102,10 @@ public class Host
     }
 
     /// <summary>
-    /// A tap on the object at path: the method that the scene wires to it runs on the nearest
-    /// component that has it, then the Button's own listeners, unless the object is hidden or its
-    /// Button is not interactable; the object is selected and the mouse button is down for the frame that follows.
+    /// A tap on the object at path, unless it is hidden or its Button is disabled or not interactable:
+    /// the method that the scene wires to it runs on the nearest component that has it (arg converted
+    /// to its parameter's type, what it returns printed), then the Button's own listeners. The object
+    /// is selected and the mouse button is down for the frame that follows.
     /// </summary>
     public void Tap(string path, string method = null, string arg = null)
     {
@@ -113,6 +121,10 @@ public class Host
         if (!target.activeInHierarchy)
         {
             Engine.Output(path + " is not shown");
+        }
+        else if (button != null && !button.enabled)
+        {
+            Engine.Output(path + " is disabled");
         }
         else if (button != null && !button.interactable)
         {
@@ -144,8 +156,15 @@ public class Host
                 {
                     continue;
                 }
-                object[] values = arg == null ? new object[0] : new[] { info.GetParameters()[0].ParameterType == typeof(int) ? (object)int.Parse(arg) : arg };
-                Engine.Invoke(() => info.Invoke(behaviour, values));
+                Engine.Invoke(() =>
+                {
+                    object[] values = arg == null ? new object[0] : new[] { Convert.ChangeType(arg, info.GetParameters()[0].ParameterType, CultureInfo.InvariantCulture) };
+                    object result = info.Invoke(behaviour, values);
+                    if (info.ReturnType != typeof(void))
+                    {
+                        Engine.Output(method + " returned " + Convert.ToString(result, CultureInfo.InvariantCulture));
+                    }
+                });
                 return true;
             }
         }

@@ -62,8 +62,21 @@ public static class Scenes
         Planets planets = BuildPlanets(cargo);
         ui.collectMineralsBtn.onClick.AddListener(planets.CollectMinerals);
         ui.planetManagerBtn.onClick.AddListener(planets.UnlockManager);
+        // The ship is the rally button: the object that Fill made for the field goes.
+        UnityEngine.Object.Destroy(ui.cargoRallyBtn.gameObject);
+        ui.cargoRallyBtn = cargo.cargoShip.GetComponent<Button>();
         ui.cargoRallyBtn.onClick.AddListener(cargo.CargoCollectBots);
         ui.unlockCargoManager.onClick.AddListener(cargo.UnlockCargoManager);
+        Child<Button>(ui.planetEmpty, "nextPlanetBtn").onClick.AddListener(planets.GoToNewPlanet);
+        ui.cargoUpgradeBtn.onClick.AddListener(cargo.UpgradeCargoShip);
+        ui.botsUpgradeBtn.onClick.AddListener(planets.BuyBotsUpgrade);
+        // x1CargoBtn.. and x1Btn.. only show the step chosen; each panel has a button for each step.
+        for (int step = 1; step <= 4; step++)
+        {
+            int chosen = step;
+            Child<Button>(ui.cargoShopPanel, "stepBtn").onClick.AddListener(() => cargo.CargoXWhat(chosen));
+            Child<Button>(ui.botsUpgradePanel, "stepBtn").onClick.AddListener(() => planets.BotsXWhat(chosen));
+        }
 
         Boosters boosters = new GameObject("Boosters").AddComponent<Boosters>();
         Fill(boosters);
@@ -77,6 +90,9 @@ public static class Scenes
         AdManager ads = new GameObject("AdManager").AddComponent<AdManager>();
         Fill(ads);
         Clips(ads.adLoaderAnim, "Loaded");
+        Child<Button>(ui.welcomeBackPanel, "collectBtn").onClick.AddListener(ui.CollectIdleMoney);
+        Child<Button>(ui.welcomeBackPanel, "adBtn").onClick.AddListener(() => ads.PlayRewardedAd("doubleIdleGold"));
+        ui.rewardCargoBtn.AddComponent<Button>().onClick.AddListener(() => ads.PlayRewardedAd("cargoUpgrade"));
 
         DailyGift gift = new GameObject("DailyGift").AddComponent<DailyGift>();
         gift.rewards = Enumerable.Range(1, 14).Select(i =>
@@ -99,7 +115,7 @@ public static class Scenes
 
     /// <summary>
     /// The main screen and its dialogs. Each panel's own texts and buttons are its children, so a
-    /// closed panel hides them; the dialogs and notices start closed.
+    /// closed panel hides them; the dialogs, notices and manager pictures start hidden.
     /// </summary>
     static GameUI BuildGameUI()
     {
@@ -137,6 +153,8 @@ public static class Scenes
         {
             ((GameObject)typeof(GameUI).GetField(closed).GetValue(ui)).SetActive(false);
         }
+        ui.planetManagerImage.gameObject.SetActive(false);
+        ui.cargoManagerImage.gameObject.SetActive(false);
         return ui;
     }
 

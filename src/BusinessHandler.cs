@@ -424,8 +424,8 @@ public class BusinessHandler : MonoBehaviour
     public void BuyStore()
     {
         // A purchase that would take the count past 100 is refused. It relies on levelIncrement
-        // from the last NextStoreCost read.
-        if (BusinessInfo.BusinessCount + levelIncrement > 100)
+        // from the last NextStoreCost read; single mode's 0 is counted as the one level it buys.
+        if (BusinessInfo.BusinessCount + System.Math.Max(levelIncrement, 1) > 100)
         {
             Debug.Log("Max LEVEL");
             return;

@@ -447,8 +447,9 @@ public class BusinessUI : MonoBehaviour
     public void BuyStoreClick()
     {
         // The cost is read before BuyStore runs, so the player is charged the price shown for the
-        // current level and step, not the next one.
+        // current level and step, not the next one. At the cap nothing is bought or charged.
         double nextStoreCost = Business.NextStoreCost;
+        if (Business.BusinessInfo.BusinessCount >= 100) return;
         if (GameHandler.instance.CanBuy(nextStoreCost))
         {
             if (Business.BusinessInfo.BusinessCount >= 1 && PurchasePanel.activeSelf)
@@ -500,7 +501,8 @@ public class BusinessUI : MonoBehaviour
             GameUI.instance.expandByTxt.text = LocalizationManager.instace.TranslateDynamicText("Dynamic.LevelUp")+ " x" + Business.levelIncrement;
         }
 
-        if (GameHandler.instance.rewardedVersion)
+        // At the cap the buttons stay hidden, as UpdatePanelText left them.
+        if (GameHandler.instance.rewardedVersion && Business.BusinessInfo.BusinessCount < 100)
         {
             if (GameHandler.instance.CanBuy(Business.OneLevelCost()))
             {

@@ -182,6 +182,16 @@ public class GameUI : MonoBehaviour
         // Same price that Boosters.GetPrestigeClick takes from PlayerWorth.
         double prestigePrice = data.PrestigeCost * Math.Pow(data.PrestigeCostMultiplier, data.PrestigeLevel - 1);
         getPrestigeBtn.GetComponent<Button>().interactable = data.PlayerWorth >= prestigePrice;
+        // The open upgrade panels follow the money, as the factory panel does: their next buy
+        // applies the gains they preview.
+        if (cargoShopPanel.activeSelf)
+        {
+            Cargo.instance.UpdateCargoUpgradeUI();
+        }
+        if (botsUpgradePanel.activeSelf)
+        {
+            Planets.instance.UpdateBotsUpgradeUI();
+        }
     }
 
     public void UpdatePlanetUI()

@@ -168,6 +168,9 @@ public class PersistData : MonoBehaviour
                             oneCycleProduction = oneBusinessProduction * doubleFabricsCalc;
                         }
 
+                        // No bots on the planet and none coming: the planet never runs out.
+                        if (botVolume * (BotsInPlanetCalc + oneCycleProduction) <= 0) break;
+
                         mineralsInPlanet -= botVolume * BotsInPlanetCalc;
                         BotsInPlanetCalc += oneCycleProduction;
                         CycleNumber++;

@@ -61,7 +61,7 @@ public class BoosterTests : GameTest
     public void OtherRewardedAds_GrantSuperCashUpgradesAndDoubledIdleMoney()
     {
         Start();
-        Run("tap AdManager PlayRewardedAd superCash", "tap Cargo OpenCargoShop", "tap AdManager PlayRewardedAd cargoUpgrade");
+        Run("tap AdManager PlayRewardedAd superCash", "tap Cargo OpenCargoShop", "tap GameUI/cargoShopPanel/rewardCargoBtn");
         Assert.Equal(15, Data.SuperCashBalance);
         Assert.Equal(2, Data.CargoLevel);
 
@@ -80,7 +80,7 @@ public class BoosterTests : GameTest
         Start();
         double idle = Component<GameUI>("GameUI").GetIdleMoney(), money = Data.CurrentBalanceOfMoney;
         Assert.True(idle > 0 && Host.Find("GameUI/welcomeBackPanel").activeSelf);
-        Run("tap AdManager PlayRewardedAd doubleIdleGold");
+        Run("tap GameUI/welcomeBackPanel/adBtn");
         Assert.Equal(money + 2 * idle, Data.CurrentBalanceOfMoney, 6);
         Assert.False(Host.Find("GameUI/welcomeBackPanel").activeSelf);
     }
@@ -144,7 +144,7 @@ public class BoosterTests : GameTest
     public void Prestige_KeepsBoostsAndPurchasesAndResetsProgress()
     {
         Start();
-        Run("tap AdManager PlayRewardedAd superCash", "tap Cargo OpenCargoShop", "tap AdManager PlayRewardedAd cargoUpgrade",
+        Run("tap AdManager PlayRewardedAd superCash", "tap Cargo OpenCargoShop", "tap GameUI/cargoShopPanel/rewardCargoBtn",
             "tap Boosters DoubleMineralsPrice", "tap Boosters AutoSkipOnePlanet", "key M", "tap " + Unlock1 + " UnlockNewFactory", "tap Planets UnlockManager");
         foreach (string id in new[] { "x2_offline_forever", "everyday_100" })
         {

@@ -28,11 +28,13 @@ public class CargoTests : GameTest
         StartWithFactory();
         BusinessModel factory = Data.Businesses[0];
         Assert.True(factory.BotsProduced > Data.CargoTransferAmount);
-        Run("tap Cargo CargoCollectBots", "wait 7");
+        Run("tap Cargo/cargoShip", "wait 7");
         Assert.Equal(Data.CargoTransferAmount, Handler.TakenCargo);
         Assert.Equal("5", Text("Cargo/cargoShip/cargoText"));
         Assert.True(factory.BotsProduced > 0);
         Assert.False(Component<Button>("Cargo/cargoShip").enabled);
+        // A second tap on the ship while it flies starts no second run.
+        Run("tap Cargo/cargoShip");
         Run("wait 4");
         Assert.False(Component<Image>("Cargo/cargoShip").enabled);
         Run("wait 8");
@@ -52,13 +54,13 @@ public class CargoTests : GameTest
         Assert.Equal("Level: 1", Text(Shop + "cargoCurrentLevel"));
         Assert.Equal("+0.35", Text(Shop + "nextLoadCapTxt"));
         Assert.Equal("11", Text(Shop + "cargoUpgradeBtnTxt"));
-        Run("tap Cargo CargoXWhat 2");
+        Run("tap " + Shop + "stepBtn#2");
         Assert.Equal("Level up x10", Text(Shop + "cargoBuyxWhatTxt"));
         Assert.Equal("233", Text(Shop + "cargoUpgradeBtnTxt"));
         // Ten levels of x1.07 and the bonus at level 10 doubling it: 5 * 1.07^10 * 2 - 5.
         Assert.Equal("+14.67", Text(Shop + "nextLoadCapTxt"));
         double money = Data.CurrentBalanceOfMoney;
-        Run("tap Cargo UpgradeCargoShip");
+        Run("tap " + Shop + "cargoUpgradeBtn");
         Assert.Equal(money - Levels(1, 10), Data.CurrentBalanceOfMoney, 6);
         Assert.Equal(11, Data.CargoLevel);
         Assert.Equal(1, Data.BonusGivingLevelIndexCargo);
@@ -69,13 +71,13 @@ public class CargoTests : GameTest
 
         Data.CargoLevel = 248;
         Data.BonusGivingLevelIndexCargo = 6;
-        Run("key L", "tap Cargo CargoXWhat 2", "tap Cargo UpgradeCargoShip");
+        Run("key L", "tap " + Shop + "stepBtn#2", "tap " + Shop + "cargoUpgradeBtn");
         Assert.Equal(250, Data.CargoLevel);
         Assert.Equal(6, Data.BonusGivingLevelIndexCargo);
         Assert.Equal("MAX", Text(Shop + "nextLoadCapTxt"));
         Assert.False(Host.Find(Shop + "cargoUpgradeBtn").activeSelf);
         money = Data.CurrentBalanceOfMoney;
-        Run("tap Cargo UpgradeCargoShip");
+        Run("tap " + Shop + "cargoUpgradeBtn");
         Assert.Equal(250, Data.CargoLevel);
         Assert.Equal(money, Data.CurrentBalanceOfMoney);
     }
@@ -88,7 +90,7 @@ public class CargoTests : GameTest
         Run("tap Cargo UnlockCargoManager", "tap Cargo UnlockCargoManager");
         Assert.Equal(money - Data.CargoManagerPrice, Data.CurrentBalanceOfMoney);
         Assert.True(Data.CargoManager);
-        Assert.False(Component<Button>("GameUI/cargoRallyBtn").interactable);
+        Assert.False(Component<Button>("Cargo/cargoShip").interactable);
         Run("wait 36");
         // Two runs of a full ship (5 bots each) without a tap.
         Assert.Equal(1 + 2 * 5, Data.BotsInPlanet);
@@ -104,7 +106,7 @@ public class CargoTests : GameTest
         Run("key K", "tap Cargo OpenCargoShop");
         void Check(string mode, double price, int increment)
         {
-            Run("tap Cargo CargoXWhat " + mode);
+            Run("tap " + Shop + "stepBtn#" + mode);
             Assert.Equal(price, Handler.NextCargoCost, price * 1e-12);
             Assert.Equal(increment, Handler.cargoShipLevelIncrement);
         }
@@ -135,17 +137,29 @@ public class CargoTests : GameTest
         Start();
         Data.CargoLevel = 8;
         Data.CurrentBalanceOfMoney = Levels(8, 17) + 1;
-        Run("tap Cargo OpenCargoShop", "tap Cargo CargoXWhat 4");
+        Run("tap Cargo OpenCargoShop", "tap " + Shop + "stepBtn#4");
         Assert.Equal(17, Handler.cargoShipLevelIncrement);
-        Run("tap Cargo UpgradeCargoShip");
+        Run("tap " + Shop + "cargoUpgradeBtn");
         Assert.Equal(25, Data.CargoLevel);
         Assert.Equal(2, Data.BonusGivingLevelIndexCargo);
         double capacity = Data.CargoTransferAmount, loadSpeed = Data.CargoLoadSpeed;
         Assert.Equal(5 * Math.Pow(1.07, 17) * 4, capacity, 3);
-        Run("key K", "tap Cargo CargoXWhat 1", "tap Cargo UpgradeCargoShip");
+        Run("key K", "tap " + Shop + "stepBtn#1", "tap " + Shop + "cargoUpgradeBtn");
         Assert.Equal(26, Data.CargoLevel);
         Assert.Equal(2, Data.BonusGivingLevelIndexCargo);
         Assert.Equal(capacity * 1.07, Data.CargoTransferAmount, 3);
         Assert.Equal(loadSpeed * 1.07, Data.CargoLoadSpeed, 3);
+    }
+
+    /// <summary>Issue 13: money that comes while the shop is open refreshes it, so the next max buy
+    /// applies the gains of the levels it buys, not those of the buy before.</summary>
+    [Fact]
+    public void UpgradeCargo_AfterMoneyCameWithTheShopOpen_AppliesTheGainsOfItsLevels()
+    {
+        Start();
+        Data.CurrentBalanceOfMoney = 100000;
+        Run("tap Cargo OpenCargoShop", "tap " + Shop + "stepBtn#4", "tap " + Shop + "cargoUpgradeBtn", "key K", "tap " + Shop + "cargoUpgradeBtn");
+        double capacity = 5 * Math.Pow(1.07, Data.CargoLevel - 1) * Math.Pow(2, Data.BonusGivingLevelIndexCargo);
+        Assert.Equal(capacity, Data.CargoTransferAmount, capacity * 1e-5);
     }
 }

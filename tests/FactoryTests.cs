@@ -84,6 +84,20 @@ public class FactoryTests : GameTest
         }
         Assert.False(Shown(Panel + "upgradeBtn"));
         Assert.Equal("MAX", Text(Panel + "nextTotalBundles"));
+        // Money that comes brings neither button back, and their calls buy and charge nothing.
+        Run("key K");
+        Assert.False(Shown(Panel + "upgradeBtn"));
+        Assert.False(Shown(Panel + "rewardFactoryBtn"));
+        foreach (int mode in new[] { 1, 10 })
+        {
+            double money = Data.CurrentBalanceOfMoney;
+            Run(Expand(mode));
+            GameUI.instance.upgradeBtn.onClick.Invoke();
+            GameUI.instance.rewardFactoryBtn.GetComponent<Button>().onClick.Invoke();
+            Run("wait 0.1");
+            Assert.Equal(100, factory.BusinessCount);
+            Assert.Equal(money, Data.CurrentBalanceOfMoney);
+        }
     }
 
     [Fact]

@@ -54,7 +54,10 @@ public class MiscTests : GameTest
     public void Analytics_EventsOnAdsPlanetsAndFactoryUnlocks()
     {
         Start();
-        Run("tap AdManager PlayRewardedAd superCash", "key K", "tap " + Unlock1, "tap Planets GoToNewPlanet", "wait 0.1");
+        Run("tap AdManager PlayRewardedAd superCash", "key K", "tap " + Unlock1);
+        // The last mineral dug, the empty planet's button goes to the next one.
+        Data.MineralsLeftInPlanet = 1;
+        Run("tap GameUI/collectMineralsBtn", "wait 4", "tap GameUI/planetEmpty/nextPlanetBtn", "wait 0.1");
         Assert.Contains("[analytics] ClickedRewardedAdButton value 1", output);
         Assert.Contains("[analytics] WatchedRewardedAd value 1 {whatAd=SuperCash}", output);
         Assert.Contains("[analytics] UnlockFabric_1 value 1", output);
@@ -86,7 +89,7 @@ public class MiscTests : GameTest
         Assert.True(Shown("GameUI/tutorialHand") && !Shown("GameUI/tutorialHand#2"));
         Run("key K", "tap " + Unlock1, "tap ListPanel/BusinessPrefab StartTimerClick");
         Assert.True(!Shown("GameUI/tutorialHand") && Shown("GameUI/tutorialHand#2"));
-        Run("wait 8", "tap Cargo/cargoShip CargoCollectBots");
+        Run("wait 8", "tap Cargo/cargoShip");
         Assert.True(Data.TutorialWatched);
         Assert.False(Shown("GameUI/tutorialHand") || Shown("GameUI/tutorialHand#2") || Shown("Tutorial"));
         Close();

@@ -47,11 +47,14 @@ public class PlanetTests : GameTest
     public void NextPlanet_RefillsResetsAndSwitchesPicturesAndAreas()
     {
         Start();
-        Run("key K", "tap Planets UnlockManager");
+        // The ship brings a second bot, which digs out of step with the first: one is still
+        // digging when the other empties the planet, and the next planet is chosen at once.
+        Run("key K", "tap ListPanel/BusinessPrefab#1 UnlockNewFactory", "tap ListPanel/BusinessPrefab#1 UnlockManager",
+            "tap Planets UnlockManager", "wait 30", "tap Cargo/cargoShip", "wait 16");
         Data.MineralsLeftInPlanet = 1;
-        Run("wait 4");
+        Run("wait 1");
         Assert.True(Shown("GameUI/planetEmpty"));
-        Run("tap Planets GoToNewPlanet");
+        Run("tap GameUI/planetEmpty/nextPlanetBtn");
         Assert.Equal(2, Data.PlanetNr);
         Assert.Equal(20000, Data.PlanetMineralsMax);
         Assert.Equal(20000, Data.MineralsLeftInPlanet);
@@ -66,9 +69,14 @@ public class PlanetTests : GameTest
         Run("wait 1.5");
         Assert.Equal("planetSprites[1]", Sprite("Planets/planet/planetImage"));
         Assert.Equal("planetSprites[2]", Sprite("Planets/planet/planetImage#2"));
+        // The bots that the ship brings don't dig without the manager.
+        Run("tap Cargo/cargoShip", "wait 30");
+        Assert.Equal(5, Data.BotsInPlanet);
+        Assert.Equal(20000, Data.MineralsLeftInPlanet);
 
         Data.PlanetNr = 10;
-        Run("tap Planets GoToNewPlanet", "wait 0.5");
+        Data.MineralsLeftInPlanet = 1;
+        Run("tap GameUI/collectMineralsBtn", "wait 4", "tap GameUI/planetEmpty/nextPlanetBtn", "wait 0.5");
         Assert.Equal(11, Data.PlanetNr);
         Assert.InRange(Component<Image>("Planets/newAreaBg").color.a, 0.01f, 0.5f);
         Run("wait 2");
@@ -86,12 +94,12 @@ public class PlanetTests : GameTest
         Assert.True(Shown("GameUI/botsUpgradePanel"));
         Assert.Equal("+0", Text(Panel + "nextbotsloadCapTxt"));
         Assert.Equal("29", Text(Panel + "botsUpgradeBtnTxt"));
-        Run("tap Planets BotsXWhat 2");
+        Run("tap " + Panel + "stepBtn#2");
         Assert.Equal("Level up x10", Text(Panel + "botsBuyxWhatTxt"));
         Assert.Equal("+1", Text(Panel + "nextbotsloadCapTxt"));
         Assert.Equal(MoneyFormat.Default(Math.Round(Levels(1, 10))), Text(Panel + "botsUpgradeBtnTxt"));
         double money = Data.CurrentBalanceOfMoney;
-        Run("tap Planets BuyBotsUpgrade");
+        Run("tap " + Panel + "botsUpgradeBtn");
         Assert.Equal(money - Levels(1, 10), Data.CurrentBalanceOfMoney, 6);
         Assert.Equal(11, Data.BotsLevel);
         Assert.Equal(1, Data.BotsBonusLevel);
@@ -102,14 +110,14 @@ public class PlanetTests : GameTest
 
         Data.BotsLevel = 248;
         Data.BotsBonusLevel = 5;
-        Run("key L", "tap Planets BotsXWhat 2", "tap Planets BuyBotsUpgrade");
+        Run("key L", "tap " + Panel + "stepBtn#2", "tap " + Panel + "botsUpgradeBtn");
         Assert.Equal(250, Data.BotsLevel);
         Assert.Equal(5, Data.BotsBonusLevel);
         Assert.Equal(4, Data.BotsLoadCap);
         Assert.Equal("MAX", Text(Panel + "nextbotsloadCapTxt"));
         Assert.False(Shown(Panel + "botsUpgradeBtn"));
         money = Data.CurrentBalanceOfMoney;
-        Run("tap Planets BuyBotsUpgrade");
+        Run("tap " + Panel + "botsUpgradeBtn");
         Assert.Equal(250, Data.BotsLevel);
         Assert.Equal(money, Data.CurrentBalanceOfMoney);
     }
@@ -140,7 +148,7 @@ public class PlanetTests : GameTest
         Run("key K", "tap Planets OpenBotsUpgradePanel");
         void Check(string mode, double price, int increment)
         {
-            Run("tap Planets BotsXWhat " + mode);
+            Run("tap " + Panel + "stepBtn#" + mode);
             Assert.Equal(price, Handler.NextBotUpgradeCost, price * 1e-12);
             Assert.Equal(increment, Handler.botslevelIncrement);
         }
@@ -170,14 +178,26 @@ public class PlanetTests : GameTest
         Start();
         Data.BotsLevel = 8;
         Data.CurrentBalanceOfMoney = Levels(8, 17) + 1;
-        Run("tap Planets OpenBotsUpgradePanel", "tap Planets BotsXWhat 4", "tap Planets BuyBotsUpgrade");
+        Run("tap Planets OpenBotsUpgradePanel", "tap " + Panel + "stepBtn#4", "tap " + Panel + "botsUpgradeBtn");
         Assert.Equal(25, Data.BotsLevel);
         Assert.Equal(2, Data.BotsBonusLevel);
         Assert.Equal(4, Data.BotsLoadCap);
-        Run("key K", "tap Planets BotsXWhat 1", "tap Planets BuyBotsUpgrade");
+        Run("key K", "tap " + Panel + "stepBtn#1", "tap " + Panel + "botsUpgradeBtn");
         Assert.Equal(26, Data.BotsLevel);
         Assert.Equal(2, Data.BotsBonusLevel);
         Assert.Equal(4, Data.BotsLoadCap);
+    }
+
+    /// <summary>Issue 13: money that comes while the panel is open refreshes it, so the next max buy
+    /// applies the gains of the levels it buys, not those of the buy before.</summary>
+    [Fact]
+    public void BuyBotsUpgrade_AfterMoneyCameWithThePanelOpen_AppliesTheGainsOfItsLevels()
+    {
+        Start();
+        Data.CurrentBalanceOfMoney = 100000;
+        Run("tap Planets OpenBotsUpgradePanel", "tap " + Panel + "stepBtn#4", "tap " + Panel + "botsUpgradeBtn", "key P", "tap " + Panel + "botsUpgradeBtn");
+        Assert.Equal(Math.Pow(2, Data.BotsBonusLevel), Data.BotsLoadCap);
+        Assert.Equal(3.7 * Math.Pow(0.99, Data.BotsLevel - 1), Data.BotsMiningTime, 4);
     }
 
     /// <summary>Each digging bot brings BotsInPlanet * BotsLoadCap * PrestigePoints / ActiveBots
@@ -191,7 +211,7 @@ public class PlanetTests : GameTest
     {
         Start();
         Run("key K", "tap ListPanel/BusinessPrefab#1 UnlockNewFactory", "tap ListPanel/BusinessPrefab#1 StartTimerClick", "wait 4.5");
-        Run("tap Cargo CargoCollectBots", "wait 16");
+        Run("tap Cargo/cargoShip", "wait 16");
         Assert.Equal(2, Data.ActiveBots);
         Run("tap Boosters DoubleMineralsPrice");
         Data.BotsInPlanet = 6;

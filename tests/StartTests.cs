@@ -119,16 +119,19 @@ public class StartTests : GameTest
         Assert.InRange(idle, 600 / 3.7, 603 / 3.7);
         Assert.Equal(MoneyFormat.Default(Math.Round(idle)), Text("GameUI/welcomeBackPanel/idleMoneyText"));
         Assert.Equal(money, Data.CurrentBalanceOfMoney);
-        Run("tap GameUI CollectIdleMoney", "tap GameUI CollectIdleMoney");
+        Run("tap GameUI/welcomeBackPanel/collectBtn", "tap GameUI/welcomeBackPanel/collectBtn");
         Assert.Equal(money + idle, Data.CurrentBalanceOfMoney, 6);
         Assert.False(Shown("GameUI/welcomeBackPanel"));
 
         money = Data.CurrentBalanceOfMoney;
         Away(600);
         idle = GameUI.instance.GetIdleMoney();
-        Run("tap AdManager PlayRewardedAd doubleIdleGold");
+        Run("tap GameUI/welcomeBackPanel/adBtn");
         Assert.Equal(money + 2 * idle, Data.CurrentBalanceOfMoney, 6);
         Assert.False(Shown("GameUI/welcomeBackPanel"));
+        // The closed dialog's collect button pays nothing more.
+        Run("tap GameUI/welcomeBackPanel/collectBtn");
+        Assert.Equal(money + 2 * idle, Data.CurrentBalanceOfMoney, 6);
     }
 
     [Fact]
@@ -153,6 +156,26 @@ public class StartTests : GameTest
         Assert.Equal(new[] { true, true, false, true }, pause());
         Run("resume");
         Assert.Equal("[notifications] cancelled all (3 scheduled)", output.Last(l => l.StartsWith("[notifications]")));
+    }
+
+    /// <summary>Issue 12: the planet manager with no bots on the planet and none coming never runs
+    /// out; the pause ends, with no out-of-resources notice.</summary>
+    [Fact]
+    public void Pause_WithThePlanetManagerAndNoBotsComing_EndsWithoutTheOutOfResourcesNotice()
+    {
+        Start();
+        Run("key P", "tap GameUI/planetManagerBtn");
+        // As on a new planet before the ship came.
+        Data.BotsInPlanet = 0;
+        bool ended = Task.Run(() => Run("pause")).Wait(TimeSpan.FromSeconds(20));
+        if (!ended)
+        {
+            // Else the quit at the test's end would hang the same way.
+            Data.NotificationsEnabled = false;
+        }
+        Assert.True(ended, "the pause hangs");
+        Assert.DoesNotContain(output, l => l.Contains(LocalizationManager.instace.TranslateDynamicText("Dynamic.OutOfResources")));
+        Assert.Contains(output, l => l.Contains(LocalizationManager.instace.TranslateDynamicText("Dynamic.MissedYou")));
     }
 
     [Theory]

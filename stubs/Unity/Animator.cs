@@ -150,6 +150,14 @@ namespace UnityEngine
             if (!received) Debug.LogError("AnimationEvent '" + e.functionName + "' on animation '" + clip.name + "' has no receiver!");
         }
 
+        /// <summary>As Unity does when the object is deactivated: the parameters are cleared and no clip plays.</summary>
+        internal void Rebind()
+        {
+            bools.Clear();
+            triggers.Clear();
+            foreach (Clip clip in clips) clip.playing = false;
+        }
+
         /// <summary>A copy made by Instantiate has the same clips and speed, and starts with nothing playing.</summary>
         internal void Cloned()
         {

@@ -290,11 +290,20 @@ namespace UnityEngine
             ActiveChanged(t.go);
         }
 
-        /// <summary>Brings the scripts of the object and its descendants up to date with their activity.</summary>
+        /// <summary>Brings the scripts of the object and its descendants up to date with their activity;
+        /// when it goes inactive, their Animators are reset.</summary>
         internal static void ActiveChanged(GameObject go)
         {
             foreach (MonoBehaviour mb in Behaviours(go)) Sync(mb);
-            if (!go.activeInHierarchy) StopDeadWork();
+            if (go.activeInHierarchy) return;
+            Rebind(go);
+            StopDeadWork();
+        }
+
+        static void Rebind(GameObject go)
+        {
+            foreach (Animator animator in go.components.OfType<Animator>()) animator.Rebind();
+            foreach (Transform child in go.transform.children) Rebind(child.go);
         }
 
         /// <summary>Immediate: OnDisable on enabled scripts, then the object is gone (== null).</summary>
