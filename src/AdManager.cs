@@ -30,6 +30,7 @@ public class AdManager : MonoBehaviour
     bool closed;
     bool error;
     bool bannerShown;
+    bool bottomPanelRaised;
 
     public Animator adLoaderAnim;
 
@@ -414,8 +415,10 @@ public class AdManager : MonoBehaviour
             else if (bannerShown)
             {
                 // Raises the bottom panel by the banner's pixel height so the banner does not
-                // cover it. Each banner load raises it again.
-                bottomPanel.anchoredPosition = new Vector2(bottomPanel.anchoredPosition.x, bottomPanel.anchoredPosition.y + CalculateBannerHeight());
+                // cover it. A banner that loads again (a refresh) leaves it where it is.
+                if (!bottomPanelRaised)
+                    bottomPanel.anchoredPosition = new Vector2(bottomPanel.anchoredPosition.x, bottomPanel.anchoredPosition.y + CalculateBannerHeight());
+                bottomPanelRaised = true;
 
                 bannerShown = false;
             }

@@ -85,6 +85,7 @@ public class BalanceReader : MonoBehaviour
             }
 
         }
+        www.Dispose();
     }
 
     private void SaveTextToPrefs(string text)

@@ -199,11 +199,15 @@ public class Boosters : MonoBehaviour
                     }
 
                     // More than 57600 s left means five stacks; the button is then disabled until
-                    // the time falls.
+                    // the time falls to four stacks' worth or less.
                     if (GameHandler.instance.GameDataInHandler.DoubleMineralsPriceTimer > 14400 * 4)
                     {
                         howMuchTakenDoubleMineralsTxt.text = "<color=#00FB41FF>5/5</color>";
                         doubleMineralsBtn.interactable = false;
+                    }
+                    else
+                    {
+                        doubleMineralsBtn.interactable = true;
                     }
 
 
@@ -270,6 +274,10 @@ public class Boosters : MonoBehaviour
                         howMuchTakenDoubleFabricsTxt.text = "<color=#00FB41FF>5/5</color>";
                         doubleFabricsBotsBtn.interactable = false;
                     }
+                    else
+                    {
+                        doubleFabricsBotsBtn.interactable = true;
+                    }
 
                     if (GameHandler.instance.GameDataInHandler.DoubleFabricsTimer != 0 && !doubleFabricsTimeHolder.activeSelf)
                     {
@@ -327,6 +335,10 @@ public class Boosters : MonoBehaviour
                     {
                         howMuchTakenDoubleCargoSpeedTxt.text = "<color=#00FB41FF>5/5</color>";
                         doubleCargoSpeedBtn.interactable = false;
+                    }
+                    else
+                    {
+                        doubleCargoSpeedBtn.interactable = true;
                     }
 
                     if (GameHandler.instance.GameDataInHandler.DoubleCargoSpeedTimer != 0 && !cargoSpeedTimeHolder.activeSelf)

@@ -447,9 +447,9 @@ public class Cargo : MonoBehaviour
             addCargoTransferAmount = newcloadTransferAbility - GameHandler.instance.GameDataInHandler.CargoTransferAmount;
         }
 
-        // Every "next" value is shown scaled by DoubleCargoSpeed, matching how the current values
-        // are displayed.
-        GameUI.instance.nextLoadCapTxt.text = "+" + MoneyFormat.Default(addCargoTransferAmount * GameHandler.instance.GameDataInHandler.DoubleCargoSpeed);
+        // Every "next" value but the capacity is shown scaled by DoubleCargoSpeed, matching how the
+        // current values are displayed.
+        GameUI.instance.nextLoadCapTxt.text = "+" + MoneyFormat.Default(addCargoTransferAmount);
         GameUI.instance.nextLoadingSpeedTxt.text = "+" + MoneyFormat.Default(addCargoLoadSpeed * GameHandler.instance.GameDataInHandler.DoubleCargoSpeed) + "/s";
         GameUI.instance.nextTotalTransferTxt.text = "+" + MoneyFormat.Default(newTotalmincardTransferAbility * GameHandler.instance.GameDataInHandler.DoubleCargoSpeed) + "/s";
         GameUI.instance.nextCargoSpeedTxt.text = "+" + MoneyFormat.Default(addCargoSpeed * GameHandler.instance.GameDataInHandler.DoubleCargoSpeed);
@@ -497,7 +497,7 @@ public class Cargo : MonoBehaviour
         bool thereIsSomething = false;
         for (int i = 0; i < GameHandler.instance.businessHandlers.Length; i++)
         {
-            if (GameHandler.instance.businessHandlers[i].BusinessInfo.BotsProduced > 0)
+            if (GameHandler.instance.businessHandlers[i].BusinessInfo.BotsProduced >= 1)
             {
                 thereIsSomething = true;
                 break;
@@ -557,16 +557,19 @@ public class Cargo : MonoBehaviour
                             cargoShip.anchoredPosition = new Vector2(cargoShip.anchoredPosition.x, yAxis);
                         }
 
-                        // If all of this business's bots fit, take them all and zero the business.
-                        // Otherwise take only the free space and leave the remainder behind.
+                        // If all of this business's bots fit, take them all. Otherwise take only the
+                        // free space and leave the remainder behind.
                         if (GameHandler.instance.GameDataInHandler.CargoTransferAmount - GameHandler.instance.TakenCargo >= GameHandler.instance.businessHandlers[i].BusinessInfo.BotsProduced)
                         {
                             cargoShip.GetComponent<Animator>().SetBool("fly", false);
                             // Loading time is bots divided by effective load rate. Example: 30
                             // bots at CargoLoadSpeed 5 and DoubleCargoSpeed 2 wait 30 / 10 = 3 s.
                             yield return new WaitForSeconds((float)GameHandler.instance.businessHandlers[i].BusinessInfo.BotsProduced / (GameHandler.instance.GameDataInHandler.CargoLoadSpeed * GameHandler.instance.GameDataInHandler.DoubleCargoSpeed));
-                            GameHandler.instance.AddTakenCargo(GameHandler.instance.businessHandlers[i].BusinessInfo.BotsProduced);
-                            GameHandler.instance.businessHandlers[i].SetBotsProduced(0);
+                            // Bots made during the wait are taken only as far as the free space
+                            // goes; the rest stay for the next run.
+                            double taken = System.Math.Min(GameHandler.instance.businessHandlers[i].BusinessInfo.BotsProduced, GameHandler.instance.GameDataInHandler.CargoTransferAmount - GameHandler.instance.TakenCargo);
+                            GameHandler.instance.AddTakenCargo(taken);
+                            GameHandler.instance.businessHandlers[i].AddBotsProduced(-taken);
                         }
                         else
                         {

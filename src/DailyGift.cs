@@ -22,11 +22,11 @@ public class DailyGift : MonoBehaviour {
     public Text buttonText;
 
     /// <summary>
-    /// The gift opens when the stored gift day differs from today's day of year, or on the first
+    /// The gift opens when the stored gift day differs from today's date, or on the first
     /// run before the "FirstTime" flag is set.
     /// </summary>
     void Start() {
-        if (GameHandler.instance.GameDataInHandler.TimeStampGift.DayOfYear != DateTime.Now.DayOfYear || PlayerPrefs.GetInt("FirstTime") == 0) {
+        if (GameHandler.instance.GameDataInHandler.TimeStampGift.Date != DateTime.Now.Date || PlayerPrefs.GetInt("FirstTime") == 0) {
             StartCoroutine(WaitTillShowDailyBonus());
             PlayerPrefs.SetInt("FirstTime", 1);
         }

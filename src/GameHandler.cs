@@ -86,6 +86,7 @@ public class GameHandler : MonoBehaviour
             connected = true;
             Debug.Log("Connected!");
         }
+        www.Dispose();
     }
 
     /// <summary>

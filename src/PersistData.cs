@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -253,9 +254,10 @@ public class PersistData : MonoBehaviour
             try
             {
                 var bf = new BinaryFormatter();
-                var file = File.Open(GameFilePath + "/" + GameFileName, FileMode.Open);
-                data = (GameDataModel) bf.Deserialize(file);
-                file.Close();
+                using (var file = File.Open(GameFilePath + "/" + GameFileName, FileMode.Open))
+                {
+                    data = (GameDataModel) bf.Deserialize(file);
+                }
             }
             catch (Exception e)
             {
@@ -467,8 +469,8 @@ public class PersistData : MonoBehaviour
             //with boosters :4% boost for each business
             oneBusinessProductionTime = GameData.CargoTransferAmount / GameData.CargoLoadSpeed * 2 + 4.305f / GameData.CargoSpeed * (BusinessesWithBotsLessThanCargoLoadAmount - 1) + 2.625f / GameData.CargoSpeed + 3.6000001f / GameData.CargoSpeed + 2.1f / GameData.CargoSpeed + 8.25f / GameData.CargoSpeed + 1.5f * (0.8f * (BusinessesWithBotsLessThanCargoLoadAmount - 1)) / GameData.CargoSpeed;
 
-            //If cargo manager let uses all bots made in fabric and bots made by them
-            if (GameData.CargoManager)
+            //If cargo manager let uses all bots made in fabric and bots made by them, once for the whole idle time
+            if (GameData.CargoManager && !planetWasSkippedByBooster)
             {
                 GameData.ActiveBots += (int)(idleTime / (oneBusinessProductionTime / GameData.DoubleCargoSpeed));
             }
@@ -528,6 +530,9 @@ public class PersistData : MonoBehaviour
                     else
                     {
                         GameData.MineralsLeftInPlanet = 0;
+                        //the seconds left are played on the next planet when a skip takes the bots there
+                        if (GameData.SkipPlanets > 0)
+                            break;
                     }
                 }
                 else if (GameData.MineralsLeftInPlanet > 0)
@@ -815,13 +820,13 @@ public class PersistData : MonoBehaviour
         else if (property.PropertyType == typeof(float))
         {
             var result = 0f;
-            float.TryParse(txt, out result);
+            float.TryParse(txt, NumberStyles.Float, CultureInfo.InvariantCulture, out result);
             property.SetValue(gameData, result);
         }
         else if (property.PropertyType == typeof(double))
         {
             var result = 0d;
-            double.TryParse(txt, out result);
+            double.TryParse(txt, NumberStyles.Float, CultureInfo.InvariantCulture, out result);
             property.SetValue(gameData, result);
         }
         else if (property.PropertyType == typeof(string))

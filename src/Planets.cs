@@ -431,9 +431,9 @@ public class Planets : MonoBehaviour
 				newLoadCapPlus = (newLoadCapPlus / miningSpeedFloat) - diggingspeed;
 				addBotsMoveSpeed = (newLoadCapPlus / 0.4f * 8f);
 				addDiggingSpeedDisplay = (newLoadCapPlus / 0.4f);
-				// The load cap applied on purchase doubles once per threshold. Example: cap 10
-				// with n = 2 gives 10 * 4 - 10 = +30.
-				addBotsLoadCapacity = (GameHandler.instance.GameDataInHandler.BotsLoadCap * Mathf.Pow(2f, nonTriggeredSum)) - GameHandler.instance.GameDataInHandler.BotsLoadCap;
+				// The load cap applied on purchase is multiplied by BotsLoadCapMultiplier once per
+				// threshold. Example: cap 10, multiplier 2 and n = 2 give 10 * 4 - 10 = +30.
+				addBotsLoadCapacity = (GameHandler.instance.GameDataInHandler.BotsLoadCap * Mathf.Pow(GameHandler.instance.GameDataInHandler.BotsLoadCapMultiplier, nonTriggeredSum)) - GameHandler.instance.GameDataInHandler.BotsLoadCap;
 				GameUI.instance.nextbotsloadCapTxt.text = "+" + MoneyFormat.Default(addBotsLoadCapacity);
 				GameUI.instance.nextbotsDiggingSpeedTxt.text = "+" + MoneyFormat.Default(addDiggingSpeedDisplay) + "/s";
 				GameUI.instance.nextbotsTotalMiningTxt.text = "+ " + string.Format("{0:0.####}", newLoadCapPlus);

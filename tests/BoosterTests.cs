@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using GoogleMobileAds.Api;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
@@ -48,6 +49,17 @@ public class BoosterTests : GameTest
         Run("tap Boosters/doubleMineralsBtn DoubleMineralsPrice", "tap " + Skip);
         Assert.InRange(Data.DoubleMineralsPriceTimer, timer - 0.1f, timer);
         Assert.Equal(5, Data.SkipPlanets);
+
+        // Once the time left falls to four stacks' worth, each button takes a tap again.
+        Data.DoubleFabrics = 2;
+        Data.DoubleFabricsTimer = Data.DoubleCargoSpeedTimer = 14400 * 5 - 10;
+        Run("wait 0.1");
+        Assert.False(Component<Button>("Boosters/doubleFabricsBotsBtn").interactable);
+        Assert.False(Component<Button>("Boosters/doubleCargoSpeedBtn").interactable);
+        Data.DoubleMineralsPriceTimer = Data.DoubleFabricsTimer = Data.DoubleCargoSpeedTimer = 14400 * 4 - 10;
+        Run("wait 0.1", "tap Boosters/doubleMineralsBtn DoubleMineralsPrice", "wait 0.1", "tap Boosters/doubleFabricsBotsBtn DoubleFabricsRobots",
+            "wait 0.1", "tap Boosters/doubleCargoSpeedBtn DoubleCargoSpeed", "wait 0.1");
+        Assert.All(new[] { Data.DoubleMineralsPriceTimer, Data.DoubleFabricsTimer, Data.DoubleCargoSpeedTimer }, left => Assert.True(left > 14400 * 5 - 20));
 
         // The skip count and the locked button come back after a restart.
         Close();
@@ -109,6 +121,11 @@ public class BoosterTests : GameTest
     public void InterstitialAndBanner_BannerRaisesPanelAndTapsShowAnAdAtMostEveryInterval()
     {
         Start();
+        Run("wait 0.1");
+        Assert.Equal(150, Component<AdManager>("AdManager").bottomPanel.anchoredPosition.y);
+        // The banner refreshes, as the service does now and then: the panel stays where it is.
+        var banner = (BannerView)typeof(AdManager).GetField("bannerView", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(AdManager.instance);
+        banner.LoadAd(new AdRequest.Builder().Build());
         Run("wait 0.1");
         Assert.Equal(150, Component<AdManager>("AdManager").bottomPanel.anchoredPosition.y);
         int Shown() => output.Count(l => l.StartsWith("[ads] interstitial"));

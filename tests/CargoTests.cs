@@ -43,6 +43,11 @@ public class CargoTests : GameTest
         Assert.Equal("6", Text("GameUI/botsOnPlanetText"));
         Assert.Equal(0, Handler.TakenCargo);
         Assert.True(Component<Button>("Cargo/cargoShip").enabled);
+
+        // Less than a bot left, as after a part load: no run starts, and the ship takes taps.
+        factory.BotsProduced = 0.65;
+        Run("tap Cargo/cargoShip", "wait 0.1");
+        Assert.True(Component<Button>("Cargo/cargoShip").enabled);
     }
 
     [Fact]

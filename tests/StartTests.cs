@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -58,7 +59,21 @@ public class StartTests : GameTest
     [Fact]
     public void NewGame_DefaultsFromTheSheet_FifteenRows_OnlyTheFirstBuyable()
     {
-        Start();
+        // On a device whose locale writes decimals with a comma, the sheet's points read the same.
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        var comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+        comma.NumberFormat.NumberDecimalSeparator = ",";
+        comma.NumberFormat.NumberGroupSeparator = ".";
+        CultureInfo.CurrentCulture = comma;
+        try
+        {
+            Start();
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
+        Assert.Equal(new[] { 1.07f, 3.7f }, new[] { Data.CargoTransferAmountMultiplier, Data.BotsMiningTime });
         Assert.Equal(new double[] { 0, 5, 1, 10, 25, 10000, 10000, 500, 1e16 }, new[] { Data.CurrentBalanceOfMoney, Data.SuperCashBalance, Data.PlanetNr, Data.CargoInitialPrice, Data.BotsInitialPrice, Data.PlanetMineralsMax, Data.MineralsLeftInPlanet, Data.PlanetManagerCost, Data.PrestigeCost });
         Assert.Equal(15, Data.Businesses.Count);
         Assert.Equal(new double[] { 4, 1.07f, 1, 2, 1000 }, new[] { Data.Businesses[0].BaseCost, Data.Businesses[0].CostMultiplier, Data.Businesses[0].BaseProfit, Data.Businesses[0].TimerInSeconds, Data.Managers[0].Cost });
@@ -257,6 +272,16 @@ public class StartTests : GameTest
         Away(30);
         Assert.True(Data.CurrentBalanceOfMoney > money);
         Assert.False(Shown("GameUI/welcomeBackPanel"));
+
+        // The planet runs out while away and a skip takes the bots on: each second counts once.
+        Data.MineralsLeftInPlanet = 1;
+        Data.SkipPlanets = 1;
+        Data.DoubleCargoSpeed = 2;
+        Data.DoubleCargoSpeedTimer = 1000;
+        Away(100);
+        Assert.Equal(2, Data.PlanetNr);
+        Assert.Equal(0, Data.SkipPlanets);
+        Assert.InRange(Data.DoubleCargoSpeedTimer, 898, 900.1);
     }
 
     [Theory]

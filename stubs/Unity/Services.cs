@@ -88,7 +88,7 @@ namespace UnityEngine
 
 namespace UnityEngine.Networking
 {
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(2) };
 
@@ -131,6 +131,9 @@ namespace UnityEngine.Networking
             }
             return new UnityWebRequestAsyncOperation { isDone = true, progress = 1f };
         }
+
+        /// <summary>Releases the request's buffers: the downloaded text is dropped.</summary>
+        public void Dispose() { downloadHandler.text = null; }
     }
 
     public class DownloadHandler
