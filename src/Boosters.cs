@@ -442,6 +442,7 @@ public class Boosters : MonoBehaviour
         DateTime timeStampDailyDelivery = GameHandler.instance.GameDataInHandler.TimeStampDailyDelivery;
         DateTime timeStampPremiumDelivery = GameHandler.instance.GameDataInHandler.TimeStampPremiumDelivery;
         DateTime timeStampGift = GameHandler.instance.GameDataInHandler.TimeStampGift;
+        int rewardNr = GameHandler.instance.GameDataInHandler.RewardNr;
         bool prestigeShown = GameHandler.instance.GameDataInHandler.PrestigeShown;
 
         #endregion
@@ -482,6 +483,7 @@ public class Boosters : MonoBehaviour
         GameHandler.instance.SetPremiumDeliveryCash(premiumDelveryCash);
         GameHandler.instance.SetRatedBool(rated);
         GameHandler.instance.SetTimeStampGift(timeStampGift);
+        GameHandler.instance.SetRewardedNr(rewardNr);
         GameHandler.instance.SetTimeStampDailyDelivery(timeStampDailyDelivery);
         GameHandler.instance.SetTimeStampPremiumDelivery(timeStampPremiumDelivery);
         // Sets a fresh time stamp rather than restoring the old one.

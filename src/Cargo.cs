@@ -566,21 +566,22 @@ public class Cargo : MonoBehaviour
                             // bots at CargoLoadSpeed 5 and DoubleCargoSpeed 2 wait 30 / 10 = 3 s.
                             yield return new WaitForSeconds((float)GameHandler.instance.businessHandlers[i].BusinessInfo.BotsProduced / (GameHandler.instance.GameDataInHandler.CargoLoadSpeed * GameHandler.instance.GameDataInHandler.DoubleCargoSpeed));
                             // Bots made during the wait are taken only as far as the free space
-                            // goes; the rest stay for the next run.
-                            double taken = System.Math.Min(GameHandler.instance.businessHandlers[i].BusinessInfo.BotsProduced, GameHandler.instance.GameDataInHandler.CargoTransferAmount - GameHandler.instance.TakenCargo);
-                            GameHandler.instance.AddTakenCargo(taken);
+                            // goes, which leaves the ship exactly full; the rest stay for the next run.
+                            double free = GameHandler.instance.GameDataInHandler.CargoTransferAmount - GameHandler.instance.TakenCargo;
+                            double taken = System.Math.Min(GameHandler.instance.businessHandlers[i].BusinessInfo.BotsProduced, free);
                             GameHandler.instance.businessHandlers[i].AddBotsProduced(-taken);
+                            if (taken < free) GameHandler.instance.AddTakenCargo(taken); else GameHandler.instance.SetTakenCargo(GameHandler.instance.GameDataInHandler.CargoTransferAmount);
                         }
                         else
                         {
                             cargoShip.GetComponent<Animator>().SetBool("fly", false);
                             // The free space (tmp - TakenCargo) is read again after the wait and
-                            // applied to both the business and the cargo, so the two changes
-                            // cancel out.
+                            // taken from the business; the cargo is then set to exactly tmp, as a
+                            // sum of the two could miss it by a rounding step and stall the run.
                             double tmp = GameHandler.instance.GameDataInHandler.CargoTransferAmount;
                             yield return new WaitForSeconds((float)(tmp - GameHandler.instance.TakenCargo) / (GameHandler.instance.GameDataInHandler.CargoLoadSpeed * GameHandler.instance.GameDataInHandler.DoubleCargoSpeed));
                             GameHandler.instance.businessHandlers[i].AddBotsProduced(-(tmp - GameHandler.instance.TakenCargo));
-                            GameHandler.instance.AddTakenCargo(tmp - GameHandler.instance.TakenCargo);
+                            GameHandler.instance.SetTakenCargo(tmp);
                         }
 
                         // Picks how many box sprites to show from the fill ratio: below 30% one

@@ -260,14 +260,14 @@ public class GameUI : MonoBehaviour
     }
 
     /// <summary>
-    /// Shows what was earned while away. Nothing is added here: the panel's collect button adds it
-    /// once, or the "doubleIdleGold" ad adds it twice.
+    /// Shows what was earned while away, with what the open panel still holds. Nothing is added
+    /// here: the panel's collect button adds it once, or the "doubleIdleGold" ad adds it twice.
     /// </summary>
     public void WelcomeBack(double idleTime, double money)
     {
-        idleMoney = money;
+        idleMoney = (welcomeBackPanel.activeSelf ? idleMoney : 0) + money;
         idleTimeText.text = TimeText(idleTime);
-        idleMoneyText.text = MoneyFormat.Default(Math.Round(money));
+        idleMoneyText.text = MoneyFormat.Default(Math.Round(idleMoney));
         OpenPanel(welcomeBackPanel, State.Showing);
     }
 

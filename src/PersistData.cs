@@ -333,10 +333,11 @@ public class PersistData : MonoBehaviour
             idleTime = 2592000;
         }
 
-        if (!GameData.PlanetManager)
+        // With a manager the boosters run down in OfflineMoney, which does nothing on an empty planet.
+        if (!GameData.PlanetManager || GameData.MineralsLeftInPlanet <= 0)
             CheckTimersOfBoosters((float)idleTime);
 
-        if (!GameData.CargoManager)
+        if (!GameData.CargoManager || GameData.MineralsLeftInPlanet <= 0)
             CheckTimeOfCargoBooster((float)idleTime);
 
         if (idleTime >= 10)

@@ -162,9 +162,9 @@ public class Planets : MonoBehaviour
 			}
 		}
 
-		// happenedOnce stops WaitForEveryone being started twice for one empty planet.
-		// GoToNewPlanet clears it.
-		if(GameHandler.instance.GameDataInHandler.MineralsLeftInPlanet <= 0 && happenedOnce == false)
+		// SwitchPics below hides the empty-planet screen, so on an empty planet WaitForEveryone
+		// is started again to show it. GoToNewPlanet clears happenedOnce.
+		if(GameHandler.instance.GameDataInHandler.MineralsLeftInPlanet <= 0)
 		{
 			happenedOnce = true;
 			StartCoroutine(WaitForEveryone());

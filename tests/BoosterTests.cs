@@ -168,7 +168,10 @@ public class BoosterTests : GameTest
             Purchaser.instance.ProcessPurchase(new PurchaseEventArgs(new Product(id, ProductType.Subscription)));
         }
         Assert.True(Data.CargoLevel == 2 && Data.Businesses[0].BusinessCount == 1 && Data.PlanetManager);
+        // Six days of the daily gift's streak taken.
+        Data.RewardNr = 6;
         Run("tap GameUI/getPrestigeBtn", "wait 3");
+        Assert.Equal(6, Data.RewardNr);
         Assert.Equal(15, Data.SuperCashBalance);
         Assert.Equal(2, Data.DoubleMineralsPrice);
         Assert.InRange(Data.DoubleMineralsPriceTimer, 14390f, 14400f);

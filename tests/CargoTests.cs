@@ -50,6 +50,23 @@ public class CargoTests : GameTest
         Assert.True(Component<Button>("Cargo/cargoShip").enabled);
     }
 
+    /// <summary>Every factory holds bots, and the second one fills the ship to a capacity that
+    /// 1.17 plus the free space misses by a rounding step: the ship still delivers.</summary>
+    [Fact]
+    public void CargoRun_FilledToTheBrimDelivers()
+    {
+        Start();
+        Data.CargoTransferAmount = 18.082654517204286;
+        foreach (BusinessModel factory in Data.Businesses)
+        {
+            factory.BotsProduced = 100;
+        }
+        Data.Businesses[0].BotsProduced = 1.17;
+        Run("tap Cargo/cargoShip", "wait 30");
+        Assert.Equal(1 + Data.CargoTransferAmount, Data.BotsInPlanet, 6);
+        Assert.True(Component<Button>("Cargo/cargoShip").enabled);
+    }
+
     [Fact]
     public void CargoUpgrades_ShowPreviewsChargeThePriceAndStopAtTheCap()
     {

@@ -41,6 +41,9 @@ public class PlanetTests : GameTest
         Assert.Equal(0, Data.MineralsLeftInPlanet);
         Assert.True(Shown("GameUI/planetEmpty"));
         Assert.False(Shown("GameUI/collectMineralsBtn"));
+        // The app in the background and back, as for an ad: the screen is still there.
+        Run("pause", "resume", "wait 0.5");
+        Assert.True(Shown("GameUI/planetEmpty/nextPlanetBtn"));
     }
 
     [Fact]

@@ -134,6 +134,14 @@ public class StartTests : GameTest
         Assert.InRange(idle, 600 / 3.7, 603 / 3.7);
         Assert.Equal(MoneyFormat.Default(Math.Round(idle)), Text("GameUI/welcomeBackPanel/idleMoneyText"));
         Assert.Equal(money, Data.CurrentBalanceOfMoney);
+        // Away again before the dialog is closed: it holds both sums.
+        Run("pause");
+        JObject game = JObject.Parse(PlayerPrefs.GetString("GameData"));
+        game["TimeStamp"] = DateTime.Now.AddSeconds(-600);
+        PlayerPrefs.SetString("GameData", game.ToString());
+        Run("resume");
+        Assert.InRange(GameUI.instance.GetIdleMoney() - idle, 600 / 3.7, 603 / 3.7);
+        idle = GameUI.instance.GetIdleMoney();
         Run("tap GameUI/welcomeBackPanel/collectBtn", "tap GameUI/welcomeBackPanel/collectBtn");
         Assert.Equal(money + idle, Data.CurrentBalanceOfMoney, 6);
         Assert.False(Shown("GameUI/welcomeBackPanel"));
@@ -285,14 +293,19 @@ public class StartTests : GameTest
     }
 
     [Theory]
-    [InlineData(false)]
-    [InlineData(true)]
-    public void OfflineBoosterTimers_RunDownAndExpire_WithOrWithoutManagers(bool managers)
+    [InlineData(false, false)]
+    [InlineData(true, false)]
+    [InlineData(true, true)]
+    public void OfflineBoosterTimers_RunDownAndExpire_WithOrWithoutManagers(bool managers, bool emptyPlanet)
     {
         Start();
         if (managers)
         {
             Run("key P", "tap Planets UnlockManager", "tap Cargo UnlockCargoManager");
+        }
+        if (emptyPlanet)
+        {
+            Data.MineralsLeftInPlanet = 0;
         }
         Data.x2Chip = new ChipsModel { xWhat = 2, time = 1000, boosted = true };
         Data.x4Chip = new ChipsModel { xWhat = 4, time = 50, boosted = true };
