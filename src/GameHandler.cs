@@ -103,8 +103,7 @@ public class GameHandler : MonoBehaviour
             if (xWhatCargo == 1)
             {
                 cargoShipLevelIncrement = 1;
-                double _nextLevelPriceCargo = GameDataInHandler.CargoInitialPrice * System.Math.Pow(GameDataInHandler.CargoCostMultiplier, GameDataInHandler.CargoLevel);
-                return _nextLevelPriceCargo;
+                return GameDataInHandler.CargoInitialPrice * System.Math.Pow(GameDataInHandler.CargoCostMultiplier, GameDataInHandler.CargoLevel);
             }
             else if (xWhatCargo == 10)
             {
@@ -200,8 +199,7 @@ public class GameHandler : MonoBehaviour
             if (xWhatBots == 1)
             {
                 botslevelIncrement = 1;
-                double _nextLevelPriceBots = GameDataInHandler.BotsInitialPrice * System.Math.Pow(GameDataInHandler.BotsCostMultiplier, GameDataInHandler.BotsLevel);
-                return _nextLevelPriceBots;
+                return GameDataInHandler.BotsInitialPrice * System.Math.Pow(GameDataInHandler.BotsCostMultiplier, GameDataInHandler.BotsLevel);
             }
             else if (xWhatBots == 10)
             {
@@ -296,12 +294,12 @@ public class GameHandler : MonoBehaviour
     /// </summary>
     public double InstantCash(double time)
     {
-        double InstantKa = 0;
+        double income = 0;
         if (GameDataInHandler.PlanetManager)
         {
             // Mined rate = load capacity * prestige points / mining time * bots. It is infinite or
             // NaN when BotsMiningTime is 0.
-            var Mineralsss = GameDataInHandler.BotsLoadCap * GameDataInHandler.PrestigePoints / GameDataInHandler.BotsMiningTime * GameDataInHandler.BotsInPlanet;
+            var minedRate = GameDataInHandler.BotsLoadCap * GameDataInHandler.PrestigePoints / GameDataInHandler.BotsMiningTime * GameDataInHandler.BotsInPlanet;
 
             // TotalBoost is applied only when positive. Multiplying by a zero boost would erase
             // all income.
@@ -309,15 +307,15 @@ public class GameHandler : MonoBehaviour
             {    
             // For example, a rate of 2, price 5, boost 3, offline x2 of 2, double price of 1 and
             // time 60 gives 2*5*3*2*1*60 = 3600.
-            InstantKa = Mineralsss * GameDataInHandler.PlanetMineralsPrice * GameDataInHandler.TotalBoost* GameDataInHandler.OfflineX2Booster  * GameDataInHandler.DoubleMineralsPrice * time;
+            income = minedRate * GameDataInHandler.PlanetMineralsPrice * GameDataInHandler.TotalBoost* GameDataInHandler.OfflineX2Booster  * GameDataInHandler.DoubleMineralsPrice * time;
             }
 
             else
             {
-                InstantKa = Mineralsss * GameDataInHandler.PlanetMineralsPrice * GameDataInHandler.OfflineX2Booster * GameDataInHandler.DoubleMineralsPrice * time;
+                income = minedRate * GameDataInHandler.PlanetMineralsPrice * GameDataInHandler.OfflineX2Booster * GameDataInHandler.DoubleMineralsPrice * time;
             }
         }
-        return InstantKa; 
+        return income; 
     }
 
     #region Balance
@@ -634,9 +632,9 @@ public class GameHandler : MonoBehaviour
             this.TakenCargo += amount;
         }
 
-    public void CargoManagerChange(bool bll)
+    public void CargoManagerChange(bool value)
         {   
-            GameDataInHandler.CargoManager = bll;
+            GameDataInHandler.CargoManager = value;
         }
 
     public void SetCargoManagerPrice(double amount)
@@ -862,9 +860,9 @@ public class GameHandler : MonoBehaviour
         }
     
 
-    public void PlanetManagerChange(bool bll)
+    public void PlanetManagerChange(bool value)
         {   
-            GameDataInHandler.PlanetManager = bll;
+            GameDataInHandler.PlanetManager = value;
         }
     
     public void SetCurrentPlanetMinerals(double amount)
