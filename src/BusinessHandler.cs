@@ -328,10 +328,9 @@ public class BusinessHandler : MonoBehaviour
         if (!BusinessInfo.ManagerUnlocked && GameHandler.instance.CanBuy(Manager.Cost))
         {
             AudioHandler.instance.PlayOtherClickSfx();
-            // The cost is negated because AddToMoneyBalance is used here to subtract.
-            double manCost = -(Manager.Cost);
             BusinessInfo.ManagerUnlocked = true;
-            GameHandler.instance.AddToMoneyBalance(manCost);
+            // The cost is negated because AddToMoneyBalance is used here to subtract.
+            GameHandler.instance.AddToMoneyBalance(-Manager.Cost);
             myAnimator.SetBool("assemble", true);
             Invoke("PlayAnimations", BusinessInfo.TimerInSeconds);
         }
@@ -456,30 +455,30 @@ public class BusinessHandler : MonoBehaviour
         // BonusGivingLevelBots indexes the next threshold in BonusGiver that has not been reached.
         if (BusinessInfo.BusinessCount >= BonusGiver[BusinessInfo.BonusGivingLevelBots])
         {
-            int totalBonusGivingics = 0;
+            int thresholdsCrossed = 0;
             // Counts every threshold passed by this purchase, since a multi-level buy can cross
             // several. For example, going from 5 to 30 crosses 10 and 25, which gives 2.
             for (int i = BusinessInfo.BonusGivingLevelBots; i < BonusGiver.Length; ++i)
             {
                 if (BusinessInfo.BusinessCount >= BonusGiver[i])
                 {
-                    totalBonusGivingics++;
+                    thresholdsCrossed++;
                 }
             }
 
-            if (totalBonusGivingics == 0)
+            if (thresholdsCrossed == 0)
             {
-                totalBonusGivingics = 1;
+                thresholdsCrossed = 1;
             }
 
             // For n crossed thresholds, the timer is multiplied by AssemblingTimeMinus^n, the
             // conveyor speed is divided by the same factor, and n bundles are added. For example,
             // with n 2 and a factor of 0.5, the timer shrinks to a quarter.
-            if (totalBonusGivingics >= 2)
+            if (thresholdsCrossed >= 2)
             {
-                BusinessInfo.TimerInSeconds *= Mathf.Pow(BusinessInfo.AssemblingTimeMinus, totalBonusGivingics);
-                BusinessInfo.ConveyerSpeed /= (float)System.Math.Pow((double)BusinessInfo.AssemblingTimeMinus, totalBonusGivingics);
-                BusinessInfo.TotalBundles += totalBonusGivingics;
+                BusinessInfo.TimerInSeconds *= Mathf.Pow(BusinessInfo.AssemblingTimeMinus, thresholdsCrossed);
+                BusinessInfo.ConveyerSpeed /= (float)System.Math.Pow(BusinessInfo.AssemblingTimeMinus, thresholdsCrossed);
+                BusinessInfo.TotalBundles += thresholdsCrossed;
             }
             else
             {
@@ -529,9 +528,9 @@ public class BusinessHandler : MonoBehaviour
 
             // The index is advanced only while it stays inside BonusGiver. Once the last threshold
             // is reached, it is left where it was.
-            if (BonusGiver.Length > BusinessInfo.BonusGivingLevelBots + totalBonusGivingics)
+            if (BonusGiver.Length > BusinessInfo.BonusGivingLevelBots + thresholdsCrossed)
             {
-                BusinessInfo.BonusGivingLevelBots += totalBonusGivingics;
+                BusinessInfo.BonusGivingLevelBots += thresholdsCrossed;
             }
         }
 

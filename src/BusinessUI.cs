@@ -64,9 +64,9 @@ public class BusinessUI : MonoBehaviour
         UpdateStoreLevel();
         HireManagerTxt.text = MoneyFormat.NoSpaceATAll(Business.Manager.Cost);
         UpdateBotsProduced();
-        GameObject gameObject =  GameObject.FindGameObjectWithTag("ListPanel");
+        GameObject listPanel =  GameObject.FindGameObjectWithTag("ListPanel");
        
-        var businesses = gameObject.GetComponentsInChildren<BusinessHandler>();
+        var businesses = listPanel.GetComponentsInChildren<BusinessHandler>();
         foreach (var b in businesses)
         {
             // The previous business is the one whose id is one lower than this factory's id.
@@ -280,7 +280,7 @@ public class BusinessUI : MonoBehaviour
         if (Business.BusinessInfo.BusinessCount + inc >=
             Business.BonusGiver[(Business.BusinessInfo.BonusGivingLevelBots)])
         {
-            int bonusVariable = 0;
+            int thresholdsReached = 0;
 
             // Counts the thresholds reached by this step, e.g. level 20, step 40 and thresholds
             // {25, 50, 100} give 2.
@@ -288,27 +288,27 @@ public class BusinessUI : MonoBehaviour
             {
                 if (Business.BusinessInfo.BusinessCount + inc >= Business.BonusGiver[i])
                 {
-                    bonusVariable++;
+                    thresholdsReached++;
                 }
 
             }
 
             // At least one boost is counted, because this branch is entered only when a threshold
             // is reached.
-            if (bonusVariable == 0)
+            if (thresholdsReached == 0)
             {
-                bonusVariable = 1;
+                thresholdsReached = 1;
             }
 
             // Shows only the speed gain; ConveyerSpeed is divided by AssemblingTimeMinus once for
             // each boost counted.
-            nextBaseSpeed = Business.BusinessInfo.ConveyerSpeed / Mathf.Pow(Business.BusinessInfo.AssemblingTimeMinus, bonusVariable) -
+            nextBaseSpeed = Business.BusinessInfo.ConveyerSpeed / Mathf.Pow(Business.BusinessInfo.AssemblingTimeMinus, thresholdsReached) -
                             Business.BusinessInfo.ConveyerSpeed;
-            nextTotalBundlesValue = bonusVariable;
+            nextTotalBundlesValue = thresholdsReached;
             nextBaseProfit = Business.NextBaseProfit;
             nextSpeedTxtValue =
                 ((Business.BusinessInfo.BaseProfit + Business.NextBaseProfit) /
-                 (Business.BusinessInfo.TimerInSeconds * Mathf.Pow(Business.BusinessInfo.AssemblingTimeMinus, bonusVariable))) -
+                 (Business.BusinessInfo.TimerInSeconds * Mathf.Pow(Business.BusinessInfo.AssemblingTimeMinus, thresholdsReached))) -
                 (Business.BusinessInfo.BaseProfit / Business.BusinessInfo.TimerInSeconds);
             // Preview is the new rate times the new bundle count, minus the current rate times the
             // current bundle count.
@@ -481,7 +481,7 @@ public class BusinessUI : MonoBehaviour
     public void UpdateStoreLevel()
     {
         // The shown level is BusinessCount itself.
-        StoreCountText.text ="Lvl: " + Business.BusinessInfo.BusinessCount;;
+        StoreCountText.text ="Lvl: " + Business.BusinessInfo.BusinessCount;
     }
 
     public void UpdateBuyButton()
