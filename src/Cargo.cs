@@ -122,12 +122,11 @@ public class Cargo : MonoBehaviour
 
         if (GameHandler.instance.CanBuy(levelPrice))
         {
-            double price = -levelPrice;
             // UpgradeCargo applies the add* deltas left by the most recent UpdateCargoUpgradeUI.
             // The panel must therefore be refreshed for the current level and step size before
             // this runs, or stale deltas are applied.
             UpgradeCargo();
-            GameHandler.instance.AddToMoneyBalance(price);
+            GameHandler.instance.AddToMoneyBalance(-levelPrice);
         }
         else
         {
@@ -144,7 +143,7 @@ public class Cargo : MonoBehaviour
         GameHandler.instance.AddCargoLevel(GameHandler.instance.cargoShipLevelIncrement);
         if (GameHandler.instance.GameDataInHandler.CargoLevel >= GameHandler.instance.GameDataInHandler.BonusGiverCargo[GameHandler.instance.GameDataInHandler.BonusGivingLevelIndexCargo])
         {
-            int tempIncrement = 0;
+            int thresholdsReached = 0;
             // Counts thresholds from the current index that the new level has reached.
             // Example: thresholds [10, 25, 50] at index 0 with a new level of 25 count 2, so the
             // index moves to 2.
@@ -152,19 +151,19 @@ public class Cargo : MonoBehaviour
             {
                 if (GameHandler.instance.GameDataInHandler.CargoLevel >= GameHandler.instance.GameDataInHandler.BonusGiverCargo[i])
                 {
-                    tempIncrement++;
+                    thresholdsReached++;
                 }
             }
 
-            if (tempIncrement == 0)
+            if (thresholdsReached == 0)
             {
-                tempIncrement = 1;
+                thresholdsReached = 1;
             }
 
             // The index moves only if it stays inside the array. If it would run past the end, it
             // does not move at all, not even partway.
-            if (GameHandler.instance.GameDataInHandler.BonusGiverCargo.Length > GameHandler.instance.GameDataInHandler.BonusGivingLevelIndexCargo + tempIncrement)
-                GameHandler.instance.AddCargoBonusGivingLevelIndex(tempIncrement);
+            if (GameHandler.instance.GameDataInHandler.BonusGiverCargo.Length > GameHandler.instance.GameDataInHandler.BonusGivingLevelIndexCargo + thresholdsReached)
+                GameHandler.instance.AddCargoBonusGivingLevelIndex(thresholdsReached);
         }
         GameHandler.instance.AddCargoLoadSpeed(addCargoLoadSpeed);
         GameHandler.instance.AddCargoSpeed(addCargoSpeed);
@@ -223,49 +222,43 @@ public class Cargo : MonoBehaviour
     {
 
         double price = GameHandler.instance.NextCargoCost;
-        int businessAmount = GameHandler.instance.cargoShipLevelIncrement;
-        if (businessAmount == 0)
-        {
-            businessAmount = 1;
-        }
 
-        double loadingSpeedDouble, capacityofCargoShip, speedofCargoshipDouble, totalmincardTransferAbility;
+        double loadingSpeedDouble, capacityofCargoShip, speedofCargoshipDouble, transferPerSecond;
 
-        double newmincardTransferAbility = 0;
+        double roundTripTime = 0;
 
         
 
         // The number of businesses that own any buildings. Each one past the first adds 4.305 and
         // 1.5 * 0.8 travel-time units to the trip.
-        int c = 0;//check for amount of businesses with bots
+        int ownedBusinesses = 0;
         foreach (BusinessHandler bh in GameHandler.instance.businessHandlers)
         {
             if (bh.BusinessInfo.BusinessCount > 0)
             {
-                c++;
+                ownedBusinesses++;
             }
         }
 
-        //def newtotalmincardTransferAbility
-        newmincardTransferAbility = (GameHandler.instance.GameDataInHandler.CargoTransferAmount / GameHandler.instance.GameDataInHandler.CargoLoadSpeed * 2
-        + 4.305f / GameHandler.instance.GameDataInHandler.CargoSpeed * (c - 1)
+        roundTripTime = (GameHandler.instance.GameDataInHandler.CargoTransferAmount / GameHandler.instance.GameDataInHandler.CargoLoadSpeed * 2
+        + 4.305f / GameHandler.instance.GameDataInHandler.CargoSpeed * (ownedBusinesses - 1)
         + 2.625f / GameHandler.instance.GameDataInHandler.CargoSpeed
         + 3.6f / GameHandler.instance.GameDataInHandler.CargoSpeed
         + 2.1f / GameHandler.instance.GameDataInHandler.CargoSpeed
         + 8.25f / GameHandler.instance.GameDataInHandler.CargoSpeed
-        + 1.5f * (0.8f * (c - 1)) / GameHandler.instance.GameDataInHandler.CargoSpeed)
+        + 1.5f * (0.8f * (ownedBusinesses - 1)) / GameHandler.instance.GameDataInHandler.CargoSpeed)
         / GameHandler.instance.GameDataInHandler.DoubleCargoSpeed;
 
         capacityofCargoShip = GameHandler.instance.GameDataInHandler.CargoTransferAmount;
         loadingSpeedDouble = GameHandler.instance.GameDataInHandler.CargoLoadSpeed * GameHandler.instance.GameDataInHandler.DoubleCargoSpeed;
         speedofCargoshipDouble = GameHandler.instance.GameDataInHandler.CargoSpeed * GameHandler.instance.GameDataInHandler.DoubleCargoSpeed;
-        totalmincardTransferAbility = GameHandler.instance.GameDataInHandler.CargoTransferAmount / newmincardTransferAbility;
+        transferPerSecond = GameHandler.instance.GameDataInHandler.CargoTransferAmount / roundTripTime;
 
         GameUI.instance.loadCapTxt.text = MoneyFormat.Default(capacityofCargoShip);
         cargoText.text = MoneyFormat.Default(System.Math.Round(GameHandler.instance.TakenCargo));
         GameUI.instance.loadingSpeedTxt.text = MoneyFormat.Default(loadingSpeedDouble) + "/s";
         GameUI.instance.cargoSpeedTxt.text = MoneyFormat.Default(speedofCargoshipDouble);
-        GameUI.instance.totalTransferTxt.text = MoneyFormat.Default(totalmincardTransferAbility) + "/s";
+        GameUI.instance.totalTransferTxt.text = MoneyFormat.Default(transferPerSecond) + "/s";
 
         // for xWhat
         GameUI.instance.cargoBuyxWhatTxt.text = LocalizationManager.instace.TranslateDynamicText("Dynamic.LevelUp") + " x" + GameHandler.instance.cargoShipLevelIncrement;
@@ -278,11 +271,11 @@ public class Cargo : MonoBehaviour
         {
             // Progress runs between the previous threshold and the next one. Example: previous 25,
             // next 50, level 30 gives 5 / 25 = 0.2.
-            GameUI.instance.cargoUpgradePanelProgressBar.fillAmount = (float)(GameHandler.instance.GameDataInHandler.CargoLevel - GameHandler.instance.GameDataInHandler.BonusGiverCargo[GameHandler.instance.GameDataInHandler.BonusGivingLevelIndexCargo - 1]) / (float)(GameHandler.instance.GameDataInHandler.BonusGiverCargo[GameHandler.instance.GameDataInHandler.BonusGivingLevelIndexCargo] - (float)GameHandler.instance.GameDataInHandler.BonusGiverCargo[GameHandler.instance.GameDataInHandler.BonusGivingLevelIndexCargo - 1]);
+            GameUI.instance.cargoUpgradePanelProgressBar.fillAmount = (float)(GameHandler.instance.GameDataInHandler.CargoLevel - GameHandler.instance.GameDataInHandler.BonusGiverCargo[GameHandler.instance.GameDataInHandler.BonusGivingLevelIndexCargo - 1]) / (GameHandler.instance.GameDataInHandler.BonusGiverCargo[GameHandler.instance.GameDataInHandler.BonusGivingLevelIndexCargo] - GameHandler.instance.GameDataInHandler.BonusGiverCargo[GameHandler.instance.GameDataInHandler.BonusGivingLevelIndexCargo - 1]);
         }
         else
         {
-            GameUI.instance.cargoUpgradePanelProgressBar.fillAmount = (float)(GameHandler.instance.GameDataInHandler.CargoLevel) / (float)GameHandler.instance.GameDataInHandler.BonusGiverCargo[GameHandler.instance.GameDataInHandler.BonusGivingLevelIndexCargo];
+            GameUI.instance.cargoUpgradePanelProgressBar.fillAmount = (float)GameHandler.instance.GameDataInHandler.CargoLevel / GameHandler.instance.GameDataInHandler.BonusGiverCargo[GameHandler.instance.GameDataInHandler.BonusGivingLevelIndexCargo];
         }
 
         // At or past the last threshold, the upgrade controls are hidden and every "next" value
@@ -325,7 +318,6 @@ public class Cargo : MonoBehaviour
                 GameUI.instance.x1CargoBtn.SetActive(true);
                 price = GameHandler.instance.FirstLevelPriceCargo();
                 GameHandler.instance.cargoShipLevelIncrement = 1;
-                businessAmount = GameHandler.instance.cargoShipLevelIncrement;
             }
         }
         else
@@ -347,12 +339,12 @@ public class Cargo : MonoBehaviour
         }
         GameUI.instance.cargoUpgradeBtnTxt.text = MoneyFormat.Default(System.Math.Round(price));
 
-        double newcloadTransferAbility = 0;
+        double newTransferAmount = 0;
         double newloadingSpeed = 0;
         double newShipSpeed = 0;
-        double newTotalmincardTransferAbility = 0;
+        double transferPerSecondGain = 0;
 
-        newcloadTransferAbility = GameHandler.instance.GameDataInHandler.CargoTransferAmount;
+        newTransferAmount = GameHandler.instance.GameDataInHandler.CargoTransferAmount;
         newloadingSpeed = GameHandler.instance.GameDataInHandler.CargoLoadSpeed;
         newShipSpeed = GameHandler.instance.GameDataInHandler.CargoSpeed;
 
@@ -361,7 +353,7 @@ public class Cargo : MonoBehaviour
         // single level.
         if (GameHandler.instance.xWhatCargo == 1)
         {
-            newcloadTransferAbility *= GameHandler.instance.GameDataInHandler.CargoTransferAmountMultiplier;
+            newTransferAmount *= GameHandler.instance.GameDataInHandler.CargoTransferAmountMultiplier;
             newloadingSpeed *= GameHandler.instance.GameDataInHandler.CargoLoadSpeedMultiplier;
             newShipSpeed += GameHandler.instance.GameDataInHandler.CargoSpeedMultiplier;
         }
@@ -370,7 +362,7 @@ public class Cargo : MonoBehaviour
         {
             for (int j = 0; j < GameHandler.instance.cargoShipLevelIncrement; j++)
             {
-                newcloadTransferAbility *= GameHandler.instance.GameDataInHandler.CargoTransferAmountMultiplier;
+                newTransferAmount *= GameHandler.instance.GameDataInHandler.CargoTransferAmountMultiplier;
                 newloadingSpeed *= GameHandler.instance.GameDataInHandler.CargoLoadSpeedMultiplier;
                 newShipSpeed += GameHandler.instance.GameDataInHandler.CargoSpeedMultiplier;
             }
@@ -380,7 +372,7 @@ public class Cargo : MonoBehaviour
         {
             for (int j = 0; j < GameHandler.instance.cargoShipLevelIncrement; j++)
             {
-                newcloadTransferAbility *= GameHandler.instance.GameDataInHandler.CargoTransferAmountMultiplier;
+                newTransferAmount *= GameHandler.instance.GameDataInHandler.CargoTransferAmountMultiplier;
                 newloadingSpeed *= GameHandler.instance.GameDataInHandler.CargoLoadSpeedMultiplier;
                 newShipSpeed += GameHandler.instance.GameDataInHandler.CargoSpeedMultiplier;
             }
@@ -389,7 +381,7 @@ public class Cargo : MonoBehaviour
         {
             for (int j = 0; j < GameHandler.instance.cargoShipLevelIncrement; j++)
             {
-                newcloadTransferAbility *= GameHandler.instance.GameDataInHandler.CargoTransferAmountMultiplier;
+                newTransferAmount *= GameHandler.instance.GameDataInHandler.CargoTransferAmountMultiplier;
                 newloadingSpeed *= GameHandler.instance.GameDataInHandler.CargoLoadSpeedMultiplier;
                 newShipSpeed += GameHandler.instance.GameDataInHandler.CargoSpeedMultiplier;
             }
@@ -399,59 +391,59 @@ public class Cargo : MonoBehaviour
         // load speed. A level equal to a threshold counts, as in UpgradeCargo.
         if (GameHandler.instance.GameDataInHandler.CargoLevel + GameHandler.instance.cargoShipLevelIncrement >= GameHandler.instance.GameDataInHandler.BonusGiverCargo[GameHandler.instance.GameDataInHandler.BonusGivingLevelIndexCargo])
         {
-            int tempIncrement = 0;
+            int thresholdsReached = 0;
             for (int i = GameHandler.instance.GameDataInHandler.BonusGivingLevelIndexCargo; i < GameHandler.instance.GameDataInHandler.BonusGiverCargo.Length; i++)
             {
                 if (GameHandler.instance.GameDataInHandler.CargoLevel + GameHandler.instance.cargoShipLevelIncrement >= GameHandler.instance.GameDataInHandler.BonusGiverCargo[i])
                 {
-                    tempIncrement++;
+                    thresholdsReached++;
                 }
             }
 
-            if (tempIncrement == 0)
+            if (thresholdsReached == 0)
             {
-                tempIncrement = 1;
+                thresholdsReached = 1;
             }
 
             // The gain shown is the new bots per second minus the current rate. The current rate
             // is divided by DoubleCargoSpeed because it already includes that factor.
-            newTotalmincardTransferAbility = newcloadTransferAbility / (newcloadTransferAbility / newloadingSpeed * 2
-                    + 4.305f / newShipSpeed * (c - 1)
+            transferPerSecondGain = newTransferAmount / (newTransferAmount / newloadingSpeed * 2
+                    + 4.305f / newShipSpeed * (ownedBusinesses - 1)
                     + 2.625f / newShipSpeed
                     + 3.6f / newShipSpeed
                     + 2.1f / newShipSpeed
                     + 8.25f / newShipSpeed
-                    + 1.5f * (0.8f * (c - 1)) / newShipSpeed) * Mathf.Pow(2, tempIncrement) - totalmincardTransferAbility / GameHandler.instance.GameDataInHandler.DoubleCargoSpeed;
+                    + 1.5f * (0.8f * (ownedBusinesses - 1)) / newShipSpeed) * Mathf.Pow(2, thresholdsReached) - transferPerSecond / GameHandler.instance.GameDataInHandler.DoubleCargoSpeed;
 
-            newloadingSpeed *= Mathf.Pow(2, tempIncrement);
-            newcloadTransferAbility *= Mathf.Pow(2, tempIncrement);
+            newloadingSpeed *= Mathf.Pow(2, thresholdsReached);
+            newTransferAmount *= Mathf.Pow(2, thresholdsReached);
             
             // The deltas are stored relative to current stats. UpgradeCargo adds exactly these
             // amounts.
             addCargoLoadSpeed = (float)newloadingSpeed - GameHandler.instance.GameDataInHandler.CargoLoadSpeed;
             addCargoSpeed = (float)newShipSpeed - GameHandler.instance.GameDataInHandler.CargoSpeed;
-            addCargoTransferAmount = newcloadTransferAbility - GameHandler.instance.GameDataInHandler.CargoTransferAmount;
+            addCargoTransferAmount = newTransferAmount - GameHandler.instance.GameDataInHandler.CargoTransferAmount;
         }
         else
         {
-            newTotalmincardTransferAbility = newcloadTransferAbility / (newcloadTransferAbility / newloadingSpeed * 2
-                    + 4.305f / newShipSpeed * (c - 1)
+            transferPerSecondGain = newTransferAmount / (newTransferAmount / newloadingSpeed * 2
+                    + 4.305f / newShipSpeed * (ownedBusinesses - 1)
                     + 2.625f / newShipSpeed
                     + 3.6f / newShipSpeed
                     + 2.1f / newShipSpeed
                     + 8.25f / newShipSpeed
-                    + 1.5f * (0.8f * (c - 1)) / newShipSpeed) - totalmincardTransferAbility / GameHandler.instance.GameDataInHandler.DoubleCargoSpeed;
+                    + 1.5f * (0.8f * (ownedBusinesses - 1)) / newShipSpeed) - transferPerSecond / GameHandler.instance.GameDataInHandler.DoubleCargoSpeed;
 
             addCargoLoadSpeed = (float)newloadingSpeed - GameHandler.instance.GameDataInHandler.CargoLoadSpeed;
             addCargoSpeed = (float)newShipSpeed - GameHandler.instance.GameDataInHandler.CargoSpeed;
-            addCargoTransferAmount = newcloadTransferAbility - GameHandler.instance.GameDataInHandler.CargoTransferAmount;
+            addCargoTransferAmount = newTransferAmount - GameHandler.instance.GameDataInHandler.CargoTransferAmount;
         }
 
         // Every "next" value but the capacity is shown scaled by DoubleCargoSpeed, matching how the
         // current values are displayed.
         GameUI.instance.nextLoadCapTxt.text = "+" + MoneyFormat.Default(addCargoTransferAmount);
         GameUI.instance.nextLoadingSpeedTxt.text = "+" + MoneyFormat.Default(addCargoLoadSpeed * GameHandler.instance.GameDataInHandler.DoubleCargoSpeed) + "/s";
-        GameUI.instance.nextTotalTransferTxt.text = "+" + MoneyFormat.Default(newTotalmincardTransferAbility * GameHandler.instance.GameDataInHandler.DoubleCargoSpeed) + "/s";
+        GameUI.instance.nextTotalTransferTxt.text = "+" + MoneyFormat.Default(transferPerSecondGain * GameHandler.instance.GameDataInHandler.DoubleCargoSpeed) + "/s";
         GameUI.instance.nextCargoSpeedTxt.text = "+" + MoneyFormat.Default(addCargoSpeed * GameHandler.instance.GameDataInHandler.DoubleCargoSpeed);
 
     }
@@ -523,7 +515,7 @@ public class Cargo : MonoBehaviour
             float yAxis = cargoShip.anchoredPosition.y;
             // Starts at the first business's height; it is replaced by the target business's
             // height before any movement uses it.
-            float interval = GameHandler.instance.businessHandlers[0].gameObject.GetComponent<RectTransform>().anchoredPosition.y;
+            float businessRowY = GameHandler.instance.businessHandlers[0].gameObject.GetComponent<RectTransform>().anchoredPosition.y;
             bool lastBus = false;
             checkCR = true;
             int boxes = 1;
@@ -544,13 +536,13 @@ public class Cargo : MonoBehaviour
                     if (GameHandler.instance.businessHandlers[i].BusinessInfo.BotsProduced >= 1 && GameHandler.instance.GameDataInHandler.CargoTransferAmount > GameHandler.instance.TakenCargo)
                     {
                         cargoShip.GetComponent<Animator>().SetBool("fly", true);
-                        interval = GameHandler.instance.businessHandlers[i].gameObject.GetComponent<RectTransform>().anchoredPosition.y;
+                        businessRowY = GameHandler.instance.businessHandlers[i].gameObject.GetComponent<RectTransform>().anchoredPosition.y;
 
                         // Moves down in fixed steps of CargoSpeed * DoubleCargoSpeed per physics
                         // tick until the ship is level with or below the business row. Smaller y
                         // means lower, so this relies on the rows sitting below the ship's current
                         // position.
-                        while (cargoShip.anchoredPosition.y >= interval)
+                        while (cargoShip.anchoredPosition.y >= businessRowY)
                         {
                             yield return new WaitForFixedUpdate();
                             yAxis -= GameHandler.instance.GameDataInHandler.CargoSpeed * GameHandler.instance.GameDataInHandler.DoubleCargoSpeed;
@@ -575,13 +567,13 @@ public class Cargo : MonoBehaviour
                         else
                         {
                             cargoShip.GetComponent<Animator>().SetBool("fly", false);
-                            // The free space (tmp - TakenCargo) is read again after the wait and
-                            // taken from the business; the cargo is then set to exactly tmp, as a
+                            // The free space (capacity - TakenCargo) is read again after the wait and
+                            // taken from the business; the cargo is then set to exactly capacity, as a
                             // sum of the two could miss it by a rounding step and stall the run.
-                            double tmp = GameHandler.instance.GameDataInHandler.CargoTransferAmount;
-                            yield return new WaitForSeconds((float)(tmp - GameHandler.instance.TakenCargo) / (GameHandler.instance.GameDataInHandler.CargoLoadSpeed * GameHandler.instance.GameDataInHandler.DoubleCargoSpeed));
-                            GameHandler.instance.businessHandlers[i].AddBotsProduced(-(tmp - GameHandler.instance.TakenCargo));
-                            GameHandler.instance.SetTakenCargo(tmp);
+                            double capacity = GameHandler.instance.GameDataInHandler.CargoTransferAmount;
+                            yield return new WaitForSeconds((float)(capacity - GameHandler.instance.TakenCargo) / (GameHandler.instance.GameDataInHandler.CargoLoadSpeed * GameHandler.instance.GameDataInHandler.DoubleCargoSpeed));
+                            GameHandler.instance.businessHandlers[i].AddBotsProduced(-(capacity - GameHandler.instance.TakenCargo));
+                            GameHandler.instance.SetTakenCargo(capacity);
                         }
 
                         // Picks how many box sprites to show from the fill ratio: below 30% one
@@ -724,17 +716,17 @@ public class Cargo : MonoBehaviour
                                     cargoPlanetBoxes[y].SetActive(true);
                                 }
 
-                                bool thestuffhappened = false;
+                                bool waitedForMinerals = false;
                                 // While the planet has no minerals left, the unload is held here.
                                 // The extra second only applies if the loop actually waited, which
                                 // gives the planet a moment after it refills.
                                 while (GameHandler.instance.GameDataInHandler.MineralsLeftInPlanet <= 0)
                                 {
                                     yield return null;
-                                    thestuffhappened = true;
+                                    waitedForMinerals = true;
                                 }
 
-                                if (thestuffhappened)
+                                if (waitedForMinerals)
                                 {
                                     yield return new WaitForSeconds(1f);
                                 }
@@ -838,16 +830,16 @@ public class Cargo : MonoBehaviour
     /// </summary>
     public void BotsAmountChanged()
     {
-        int halfOfMaxNrOfPlanets = GameHandler.instance.GameDataInHandler.PlanetNr + 2;
+        int maxActiveBots = GameHandler.instance.GameDataInHandler.PlanetNr + 2;
 
         if (GameHandler.instance.GameDataInHandler.ActiveBots > bots.Length)
         {
             GameHandler.instance.SetActiveBots(bots.Length);
         }
 
-        if (GameHandler.instance.GameDataInHandler.ActiveBots > halfOfMaxNrOfPlanets)
+        if (GameHandler.instance.GameDataInHandler.ActiveBots > maxActiveBots)
         {
-            GameHandler.instance.SetActiveBots(halfOfMaxNrOfPlanets);
+            GameHandler.instance.SetActiveBots(maxActiveBots);
         }
         if(GameHandler.instance.GameDataInHandler.MineralsLeftInPlanet > 0 && GameHandler.instance.GameDataInHandler.ActiveBots == 0)
         {
