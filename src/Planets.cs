@@ -192,8 +192,6 @@ public class Planets : MonoBehaviour
 
 		if(GameHandler.instance.CanBuy(cost))
 		{
-			double removeMoney = -cost;
-
 			GameHandler.instance.AddBotsLevel(GameHandler.instance.botslevelIncrement);
 
 			// This counts every bonus threshold at or past the current bonus index that the new
@@ -201,32 +199,32 @@ public class Planets : MonoBehaviour
 			// to 60 gives 2.
 			if(GameHandler.instance.GameDataInHandler.BotsLevel >= GameHandler.instance.GameDataInHandler.BonusGiverPlanet[GameHandler.instance.GameDataInHandler.BotsBonusLevel])
 			{
-				int nonTriggeredSum = 0;
+				int thresholdsReached = 0;
 
 				for(int i = GameHandler.instance.GameDataInHandler.BotsBonusLevel; i < GameHandler.instance.GameDataInHandler.BonusGiverPlanet.Length; i++)
 				{
 					if(GameHandler.instance.GameDataInHandler.BotsLevel >= GameHandler.instance.GameDataInHandler.BonusGiverPlanet[i])
 					{
-						nonTriggeredSum++;
+						thresholdsReached++;
 					}
 				}
 
-				if(nonTriggeredSum == 0)
+				if(thresholdsReached == 0)
 				{
-					nonTriggeredSum = 1;
+					thresholdsReached = 1;
 				}
 
 				// addBotsLoadCapacity, addBotsMiningTime and addBotsMoveSpeed are filled in by
 				// UpdateBotsUpgradeUI, so a purchase applies the values of the last preview.
 				// UpdateBotsUpgradeUI must run after any change to level, increment or stats and
-				// before the next buy. Both run at 225.
+				// before the next buy.
 				GameHandler.instance.AddBotsLoadCap(addBotsLoadCapacity);
 				
 				// The bonus index is only advanced while it stays inside BonusGiverPlanet. The UI
-				// reads BonusGiverPlanet[BotsBonusLevel] unchecked at 305 and 369.
-				if(GameHandler.instance.GameDataInHandler.BonusGiverPlanet.Length > GameHandler.instance.GameDataInHandler.BotsBonusLevel + nonTriggeredSum)
+				// reads BonusGiverPlanet[BotsBonusLevel] unchecked in UpdateBotsUpgradeUI.
+				if(GameHandler.instance.GameDataInHandler.BonusGiverPlanet.Length > GameHandler.instance.GameDataInHandler.BotsBonusLevel + thresholdsReached)
 				{
-					GameHandler.instance.AddBotsBonusLevelIndex(nonTriggeredSum);
+					GameHandler.instance.AddBotsBonusLevelIndex(thresholdsReached);
 				}
 			}
 
@@ -234,7 +232,7 @@ public class Planets : MonoBehaviour
 
 			GameHandler.instance.AddBotsMoveSpeed(addBotsMoveSpeed);
 
-			GameHandler.instance.AddToMoneyBalance(removeMoney);
+			GameHandler.instance.AddToMoneyBalance(-cost);
 
 			GameHandler.instance.SetBotsAnimationSpeedMultiplier(animTime / GameHandler.instance.GameDataInHandler.BotsMiningTime);
 
@@ -307,7 +305,6 @@ public class Planets : MonoBehaviour
 			LevelIncrement = 1;
 		}
 
-		double botsmovespeed = GameHandler.instance.GameDataInHandler.BotsMovingSpeed;
 		float botsloadcap = GameHandler.instance.GameDataInHandler.BotsLoadCap;
 		// The rate is load cap per mining time, e.g. 10 / 2 = 5. The texts below show it as 5 /
 		// 0.4 = 12.5/s and 12.5 * 8 = 100.
@@ -342,11 +339,11 @@ public class Planets : MonoBehaviour
 		{
 			// The bar fills from the previous threshold toward the next. Example: thresholds 25
 			// and 50 at level 30 give (30 - 25) / (50 - 25) = 0.2.
-			GameUI.instance.botsUpgradePanelProgressBar.fillAmount = (float)(GameHandler.instance.GameDataInHandler.BotsLevel - GameHandler.instance.GameDataInHandler.BonusGiverPlanet[GameHandler.instance.GameDataInHandler.BotsBonusLevel - 1]) / (float)(GameHandler.instance.GameDataInHandler.BonusGiverPlanet[GameHandler.instance.GameDataInHandler.BotsBonusLevel] - GameHandler.instance.GameDataInHandler.BonusGiverPlanet[GameHandler.instance.GameDataInHandler.BotsBonusLevel - 1]);
+			GameUI.instance.botsUpgradePanelProgressBar.fillAmount = (float)(GameHandler.instance.GameDataInHandler.BotsLevel - GameHandler.instance.GameDataInHandler.BonusGiverPlanet[GameHandler.instance.GameDataInHandler.BotsBonusLevel - 1]) / (GameHandler.instance.GameDataInHandler.BonusGiverPlanet[GameHandler.instance.GameDataInHandler.BotsBonusLevel] - GameHandler.instance.GameDataInHandler.BonusGiverPlanet[GameHandler.instance.GameDataInHandler.BotsBonusLevel - 1]);
 		}
 		else
 		{
-			GameUI.instance.botsUpgradePanelProgressBar.fillAmount = (float)GameHandler.instance.GameDataInHandler.BotsLevel / (float)GameHandler.instance.GameDataInHandler.BonusGiverPlanet[GameHandler.instance.GameDataInHandler.BotsBonusLevel];
+			GameUI.instance.botsUpgradePanelProgressBar.fillAmount = (float)GameHandler.instance.GameDataInHandler.BotsLevel / GameHandler.instance.GameDataInHandler.BonusGiverPlanet[GameHandler.instance.GameDataInHandler.BotsBonusLevel];
 		}
 
 		if(GameHandler.instance.GameDataInHandler.BotsLevel >= GameHandler.instance.GameDataInHandler.BonusGiverPlanet[GameHandler.instance.GameDataInHandler.BonusGiverPlanet.Length - 1])
@@ -369,39 +366,34 @@ public class Planets : MonoBehaviour
 		}
 		else
 		{	
-			float miningSpeedFloat = GameHandler.instance.GameDataInHandler.BotsMiningTime;
-			double botsmovespeedPlus = GameHandler.instance.GameDataInHandler.BotsMovingSpeed;
+			float newMiningTime = GameHandler.instance.GameDataInHandler.BotsMiningTime;
 
 			// The preview mining time is multiplied by BotsDiggingSpeedMultiplier once per level
 			// in the step, but only once in x1 mode. Example: 0.98 over 10 levels gives about
 			// 0.817 of the current time.
 			if(GameHandler.instance.xWhatBots == 1)
 			{
-				miningSpeedFloat *= GameHandler.instance.GameDataInHandler.BotsDiggingSpeedMultiplier;
-				botsmovespeedPlus *= 1.01f;
+				newMiningTime *= GameHandler.instance.GameDataInHandler.BotsDiggingSpeedMultiplier;
 			}
 			else if(GameHandler.instance.xWhatBots == 10)
 			{
 				for(int i = 0; i < GameHandler.instance.botslevelIncrement; i++)
 				{
-					miningSpeedFloat *= GameHandler.instance.GameDataInHandler.BotsDiggingSpeedMultiplier;
-					botsmovespeedPlus *= 1.01f;
+					newMiningTime *= GameHandler.instance.GameDataInHandler.BotsDiggingSpeedMultiplier;
 				}
 			}
 			else if(GameHandler.instance.xWhatBots == 50)
 			{
 				for(int i = 0; i < GameHandler.instance.botslevelIncrement; i++)
 				{
-					miningSpeedFloat *= GameHandler.instance.GameDataInHandler.BotsDiggingSpeedMultiplier;
-					botsmovespeedPlus *= 1.01f;
+					newMiningTime *= GameHandler.instance.GameDataInHandler.BotsDiggingSpeedMultiplier;
 				}
 			}
 			else
 			{
 				for(int i = 0; i < GameHandler.instance.botslevelIncrement; i++)
 				{
-					miningSpeedFloat *= GameHandler.instance.GameDataInHandler.BotsDiggingSpeedMultiplier;
-					botsmovespeedPlus *= 1.01f;
+					newMiningTime *= GameHandler.instance.GameDataInHandler.BotsDiggingSpeedMultiplier;
 				}
 			}
 
@@ -409,42 +401,42 @@ public class Planets : MonoBehaviour
 			// read on purchase when this branch has set it.
 			if(GameHandler.instance.GameDataInHandler.BotsLevel + GameHandler.instance.botslevelIncrement >= GameHandler.instance.GameDataInHandler.BonusGiverPlanet[GameHandler.instance.GameDataInHandler.BotsBonusLevel])
 			{
-				int nonTriggeredSum = 0;
+				int thresholdsReached = 0;
 
 				for(int i = GameHandler.instance.GameDataInHandler.BotsBonusLevel; i < GameHandler.instance.GameDataInHandler.BonusGiverPlanet.Length; i++)
 				{
 					if(GameHandler.instance.GameDataInHandler.BotsLevel + GameHandler.instance.botslevelIncrement >= GameHandler.instance.GameDataInHandler.BonusGiverPlanet[i])
 					{
-						nonTriggeredSum++;
+						thresholdsReached++;
 					}
 				}
 
-				if(nonTriggeredSum == 0)
+				if(thresholdsReached == 0)
 				{
-					nonTriggeredSum = 1;
+					thresholdsReached = 1;
 				}
 
-				addBotsMiningTime = miningSpeedFloat;
+				addBotsMiningTime = newMiningTime;
 				// The new rate is cap * BotsLoadCapMultiplier^n over the new mining time, minus
 				// the current rate.
-				float newLoadCapPlus = GameHandler.instance.GameDataInHandler.BotsLoadCap * Mathf.Pow(GameHandler.instance.GameDataInHandler.BotsLoadCapMultiplier, nonTriggeredSum);
-				newLoadCapPlus = (newLoadCapPlus / miningSpeedFloat) - diggingspeed;
+				float newLoadCapPlus = GameHandler.instance.GameDataInHandler.BotsLoadCap * Mathf.Pow(GameHandler.instance.GameDataInHandler.BotsLoadCapMultiplier, thresholdsReached);
+				newLoadCapPlus = (newLoadCapPlus / newMiningTime) - diggingspeed;
 				addBotsMoveSpeed = (newLoadCapPlus / 0.4f * 8f);
 				addDiggingSpeedDisplay = (newLoadCapPlus / 0.4f);
 				// The load cap applied on purchase is multiplied by BotsLoadCapMultiplier once per
 				// threshold. Example: cap 10, multiplier 2 and n = 2 give 10 * 4 - 10 = +30.
-				addBotsLoadCapacity = (GameHandler.instance.GameDataInHandler.BotsLoadCap * Mathf.Pow(GameHandler.instance.GameDataInHandler.BotsLoadCapMultiplier, nonTriggeredSum)) - GameHandler.instance.GameDataInHandler.BotsLoadCap;
+				addBotsLoadCapacity = (GameHandler.instance.GameDataInHandler.BotsLoadCap * Mathf.Pow(GameHandler.instance.GameDataInHandler.BotsLoadCapMultiplier, thresholdsReached)) - GameHandler.instance.GameDataInHandler.BotsLoadCap;
 				GameUI.instance.nextbotsloadCapTxt.text = "+" + MoneyFormat.Default(addBotsLoadCapacity);
 				GameUI.instance.nextbotsDiggingSpeedTxt.text = "+" + MoneyFormat.Default(addDiggingSpeedDisplay) + "/s";
 				GameUI.instance.nextbotsTotalMiningTxt.text = "+ " + string.Format("{0:0.####}", newLoadCapPlus);
 			}
 			else
 			{
-				addBotsMiningTime = miningSpeedFloat;
+				addBotsMiningTime = newMiningTime;
 
 				// With no threshold reached the cap stays the same and only the time shrinks.
 				// Example: cap 10, time 2 to 1.96 gives 5.102 - 5 = about 0.102/s.
-				float newLoadCapPlus = GameHandler.instance.GameDataInHandler.BotsLoadCap / miningSpeedFloat;
+				float newLoadCapPlus = GameHandler.instance.GameDataInHandler.BotsLoadCap / newMiningTime;
 				newLoadCapPlus = newLoadCapPlus - diggingspeed;
 				addBotsMoveSpeed = newLoadCapPlus / 0.4f * 8f;
 				addDiggingSpeedDisplay = newLoadCapPlus / 0.4f;
