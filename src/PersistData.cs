@@ -116,8 +116,8 @@ public class PersistData : MonoBehaviour
                 //volume of 1 bot
                 var botVolume = GameData.BotsLoadCap * GameData.PrestigePoints / GameData.BotsMiningTime;
 
-                var oneBusinessProductionTime = 0d;
-                double oneBusinessProduction = 0;
+                var cargoRoundTripTime = 0d;
+                double managedBusinessesProduction = 0;
                 double timeToSend = 0;
                 double totalMaxProductionPerOneSc = 0;
                 double oneCycleProduction;
@@ -126,7 +126,7 @@ public class PersistData : MonoBehaviour
                 {
                     if (business.ManagerUnlocked)
                     {
-                        oneBusinessProduction += business.BaseProfit * business.TotalBundles / business.TimerInSeconds;
+                        managedBusinessesProduction += business.BaseProfit * business.TotalBundles / business.TimerInSeconds;
                     }
                     if (business.BusinessCount > 0)
                     {
@@ -139,9 +139,9 @@ public class PersistData : MonoBehaviour
 
                 //every business top~4.3s, transfer~2.6s, balon up/down~3.6s, platform~2.1s, total~8.25s
                 //with boosters :4% boost for each business
-                oneBusinessProductionTime =
+                cargoRoundTripTime =
                     GameData.CargoTransferAmount / GameData.CargoLoadSpeed * 2 + 4.305f / GameData.CargoSpeed * (BusinessesWithBotsLessThanCargoLoadAmount - 1) + 2.625f / GameData.CargoSpeed + 3.6000001f / GameData.CargoSpeed + 2.1f / GameData.CargoSpeed + 8.25f / GameData.CargoSpeed + (1.5f * (0.8f * (BusinessesWithBotsLessThanCargoLoadAmount - 1))) / GameData.CargoSpeed;
-                totalMaxProductionPerOneSc = GameData.CargoTransferAmount/oneBusinessProductionTime;
+                totalMaxProductionPerOneSc = GameData.CargoTransferAmount/cargoRoundTripTime;
 
                 var doubleFabricsCalc = GameData.DoubleFabrics;
                 var doubleFabricsTimerCalc = GameData.DoubleFabricsTimer;
@@ -160,13 +160,13 @@ public class PersistData : MonoBehaviour
                 {
                     if (mineralsInPlanet - (botVolume * BotsInPlanetCalc) > 0)
                     {
-                        if (oneBusinessProduction * doubleFabricsCalc > totalMaxProductionPerOneSc * doubleCargoSpeedCalc)
+                        if (managedBusinessesProduction * doubleFabricsCalc > totalMaxProductionPerOneSc * doubleCargoSpeedCalc)
                         {
                             oneCycleProduction = totalMaxProductionPerOneSc * doubleCargoSpeedCalc;
                         }
                         else
                         {
-                            oneCycleProduction = oneBusinessProduction * doubleFabricsCalc;
+                            oneCycleProduction = managedBusinessesProduction * doubleFabricsCalc;
                         }
 
                         // No bots on the planet and none coming: the planet never runs out.
@@ -307,24 +307,24 @@ public class PersistData : MonoBehaviour
         if (GameData.OfflineX2Booster == 0)
             GameData.OfflineX2Booster = 1;
 
-        // CALCULATE TOTAL TIME
+        // CALCULATE TOTAL BOOST
 
 
-        var totalTimeOfBoost = 0;
+        var chipsBoost = 0;
 
         if (GameData.x50Chip.boosted)
-            totalTimeOfBoost += 50;
+            chipsBoost += 50;
 
         if (GameData.x10Chip.boosted)
-            totalTimeOfBoost += 10;
+            chipsBoost += 10;
 
         if (GameData.x4Chip.boosted)
-            totalTimeOfBoost += 4;
+            chipsBoost += 4;
 
         if (GameData.x2Chip.boosted)
-            totalTimeOfBoost += 2;
+            chipsBoost += 2;
 
-        GameData.TotalBoost -= GameData.TotalBoost - totalTimeOfBoost;
+        GameData.TotalBoost -= GameData.TotalBoost - chipsBoost;
 
         var idleTime = (DateTime.Now - GameData.TimeStamp).TotalSeconds;
 
@@ -438,7 +438,7 @@ public class PersistData : MonoBehaviour
         if (GameData.MineralsLeftInPlanet <= 0)
             return;
 
-        var oneBusinessProductionTime = 0d;
+        var cargoRoundTripTime = 0d;
         double totalMaxProductionPerOneSc = 0;
         double oneCycleProduction = 0;
         double totalBotsProducedBefore = 0;
@@ -468,12 +468,12 @@ public class PersistData : MonoBehaviour
             }
             //every business top~4.305s, transfer~2.625s, balon up/down~3.6s, platform~2.1s, total~8.25s
             //with boosters :4% boost for each business
-            oneBusinessProductionTime = GameData.CargoTransferAmount / GameData.CargoLoadSpeed * 2 + 4.305f / GameData.CargoSpeed * (BusinessesWithBotsLessThanCargoLoadAmount - 1) + 2.625f / GameData.CargoSpeed + 3.6000001f / GameData.CargoSpeed + 2.1f / GameData.CargoSpeed + 8.25f / GameData.CargoSpeed + 1.5f * (0.8f * (BusinessesWithBotsLessThanCargoLoadAmount - 1)) / GameData.CargoSpeed;
+            cargoRoundTripTime = GameData.CargoTransferAmount / GameData.CargoLoadSpeed * 2 + 4.305f / GameData.CargoSpeed * (BusinessesWithBotsLessThanCargoLoadAmount - 1) + 2.625f / GameData.CargoSpeed + 3.6000001f / GameData.CargoSpeed + 2.1f / GameData.CargoSpeed + 8.25f / GameData.CargoSpeed + 1.5f * (0.8f * (BusinessesWithBotsLessThanCargoLoadAmount - 1)) / GameData.CargoSpeed;
 
             //If cargo manager let uses all bots made in fabric and bots made by them, once for the whole idle time
             if (GameData.CargoManager && !planetWasSkippedByBooster)
             {
-                GameData.ActiveBots += (int)(idleTime / (oneBusinessProductionTime / GameData.DoubleCargoSpeed));
+                GameData.ActiveBots += (int)(idleTime / (cargoRoundTripTime / GameData.DoubleCargoSpeed));
             }
 
 
@@ -485,7 +485,7 @@ public class PersistData : MonoBehaviour
                 if (GameData.CargoManager)
                 {
                     //if transfer amount is bigger than one sec fabric max usage than assign less
-                    totalMaxProductionPerOneSc = GameData.CargoTransferAmount / (oneBusinessProductionTime / GameData.DoubleCargoSpeed);
+                    totalMaxProductionPerOneSc = GameData.CargoTransferAmount / (cargoRoundTripTime / GameData.DoubleCargoSpeed);
                 }
 
                 if (totalMaxProductionPerOneSc > fabricsOneSec)
@@ -727,13 +727,13 @@ public class PersistData : MonoBehaviour
 
     public double GetMoney()
     {
-        //volume of 1 bot
-        var oneBotVolume = GameData.BotsLoadCap * GameData.PrestigePoints / GameData.BotsMiningTime * GameData.BotsInPlanet;
+        //volume of the bots on the planet
+        var botsVolume = GameData.BotsLoadCap * GameData.PrestigePoints / GameData.BotsMiningTime * GameData.BotsInPlanet;
         if (GameData.TotalBoost > 0)
         {
-            return oneBotVolume * GameData.PlanetMineralsPrice * GameData.TotalBoost * GameData.OfflineX2Booster * GameData.DoubleMineralsPrice;
+            return botsVolume * GameData.PlanetMineralsPrice * GameData.TotalBoost * GameData.OfflineX2Booster * GameData.DoubleMineralsPrice;
         }
-        return oneBotVolume * GameData.PlanetMineralsPrice * GameData.OfflineX2Booster * GameData.DoubleMineralsPrice;
+        return botsVolume * GameData.PlanetMineralsPrice * GameData.OfflineX2Booster * GameData.DoubleMineralsPrice;
     }
 
     private void LoadBusinesses()
