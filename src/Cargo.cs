@@ -567,9 +567,10 @@ public class Cargo : MonoBehaviour
                         else
                         {
                             cargoShip.GetComponent<Animator>().SetBool("fly", false);
-                            // The free space (capacity - TakenCargo) is read again after the wait and
-                            // taken from the business; the cargo is then set to exactly capacity, as a
-                            // sum of the two could miss it by a rounding step and stall the run.
+                            // The free space (capacity - TakenCargo) is read again after the wait
+                            // and taken from the business; the cargo is then set to exactly
+                            // capacity, as a sum of the two could miss it by a rounding step and
+                            // stall the run.
                             double capacity = GameHandler.instance.GameDataInHandler.CargoTransferAmount;
                             yield return new WaitForSeconds((float)(capacity - GameHandler.instance.TakenCargo) / (GameHandler.instance.GameDataInHandler.CargoLoadSpeed * GameHandler.instance.GameDataInHandler.DoubleCargoSpeed));
                             GameHandler.instance.businessHandlers[i].AddBotsProduced(-(capacity - GameHandler.instance.TakenCargo));
